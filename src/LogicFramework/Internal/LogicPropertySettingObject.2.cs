@@ -1,0 +1,3 @@
+namespace Utility.GameSystem.LogicFramework.Internal
+{
+}
