@@ -88,10 +88,9 @@ namespace Utility.GameSystem.SaveSystem
         /// <typeparam name="T">类型</typeparam>
         public static bool LoadObject<T>(string fileName, string key, out T data)
         {
-            // Uses &&, so an unknown file name after init goes on to the indexer and throws
-            // KeyNotFoundException rather than returning false.
+            // Before init, or for a file name not listed at init, the load reports false.
             if (!initialized
-                && !saveLoadContextDict.ContainsKey(fileName))
+                || !saveLoadContextDict.ContainsKey(fileName))
             {
                 data = default;
                 return false;
@@ -118,7 +117,7 @@ namespace Utility.GameSystem.SaveSystem
         public static bool LoadObject<T>(string fileName, out T data, Func<T, bool> march)
         {
             if (!initialized
-                && !saveLoadContextDict.ContainsKey(fileName))
+                || !saveLoadContextDict.ContainsKey(fileName))
             {
                 data = default;
                 return false;
@@ -154,7 +153,7 @@ namespace Utility.GameSystem.SaveSystem
         public static bool LoadObjects<T>(string fileName, out T[] dataArray)
         {
             if (!initialized
-                && !saveLoadContextDict.ContainsKey(fileName))
+                || !saveLoadContextDict.ContainsKey(fileName))
             {
                 dataArray = null;
                 return false;
@@ -175,7 +174,7 @@ namespace Utility.GameSystem.SaveSystem
         public static bool LoadObjects<T>(string fileName, out T[] dataArray, Func<T, bool> march)
         {
             if (!initialized
-                && !saveLoadContextDict.ContainsKey(fileName))
+                || !saveLoadContextDict.ContainsKey(fileName))
             {
                 dataArray = null;
                 return false;
@@ -215,7 +214,7 @@ namespace Utility.GameSystem.SaveSystem
         public static void DeleteObject<T>(string fileName, string key)
         {
             if (!initialized
-                && !saveLoadContextDict.ContainsKey(fileName))
+                || !saveLoadContextDict.ContainsKey(fileName))
                 return;
 
             saveLoadContextDict[fileName].Delete<T>(key);
@@ -227,7 +226,7 @@ namespace Utility.GameSystem.SaveSystem
         public static void DeleteObject<T>(string fileName, Func<T, bool> march, Func<T, string> getKey)
         {
             if (!initialized
-                && !saveLoadContextDict.ContainsKey(fileName))
+                || !saveLoadContextDict.ContainsKey(fileName))
                 return;
 
             if (saveLoadContextDict[fileName].LoadAll(out T[] dataArray))
@@ -246,7 +245,7 @@ namespace Utility.GameSystem.SaveSystem
         public static void DeleteObjects<T>(string fileName)
         {
             if (!initialized
-                && !saveLoadContextDict.ContainsKey(fileName))
+                || !saveLoadContextDict.ContainsKey(fileName))
                 return;
 
             saveLoadContextDict[fileName].DeleteAll<T>();
@@ -255,7 +254,7 @@ namespace Utility.GameSystem.SaveSystem
         public static void DeleteObjects<T>(string fileName, Func<T, bool> march, Func<T, string> getKey)
         {
             if (!initialized
-                && !saveLoadContextDict.ContainsKey(fileName))
+                || !saveLoadContextDict.ContainsKey(fileName))
                 return;
 
             // Deleting while looping is fine because dataArray is a snapshot copied out by

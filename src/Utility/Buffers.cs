@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using Utility.PoolSystem;
+
+namespace Utility
+{
+    /// <summary>
+    /// Pooled temporary collections; dispose one to hand it back.
+    /// </summary>
+    public static class Buffers
+    {
+        public static List<T> SpawnList<T>()
+        {
+            return SimplePools.Spawn<List<T>>();
+        }
+
+        public static List<T> SpawnList<T>(IEnumerable<T> items)
+        {
+            var list = SpawnList<T>();
+            list.AddRange(items);
+            return list;
+        }
+
+        public class List<T> : System.Collections.Generic.List<T>, IDisposable, IPoolItem
+        {
+            public void Dispose() => SimplePools.Despawn(this);
+
+            void IPoolItem.OnSpawn(PoolEventContext context)
+            {
+            }
+
+            void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
+        }
+    }
+}

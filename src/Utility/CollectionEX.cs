@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace Utility
+{
+    public static class CollectionEX
+    {
+        /// <summary>
+        /// Replaces the contents of the collection with the given items.
+        /// </summary>
+        public static void ClearAndAdd<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            collection.Clear();
+            foreach (var item in items) collection.Add(item);
+        }
+
+        public static void Add<T>(this ICollection<T> collection, params T[] items)
+        {
+            foreach (var item in items) collection.Add(item);
+        }
+
+        public static bool IsNullOrEmpty<T>(this ICollection<T> collection)
+        {
+            return collection == null || collection.Count == 0;
+        }
+
+        /// <summary>
+        /// The item at the index, or default when the index is out of range.
+        /// </summary>
+        public static T TryGet<T>(this IList<T> list, int index)
+        {
+            return index >= 0 && index < list.Count ? list[index] : default;
+        }
+
+        public static ReadOnlyCollection<T> ToReadOnly<T>(this IList<T> list)
+        {
+            return new ReadOnlyCollection<T>(list);
+        }
+
+        public static ReadOnlyDictionary<TKey, TValue> ToReadOnly<TKey, TValue>(this IDictionary<TKey, TValue> dict)
+        {
+            return new ReadOnlyDictionary<TKey, TValue>(dict);
+        }
+
+        public static ReadOnlyDictionary<TKey, TValue> ToReadOnlyDictionary<TSource, TKey, TValue>(
+            this IEnumerable<TSource> source, Func<TSource, TKey> getKey, Func<TSource, TValue> getValue)
+        {
+            return new ReadOnlyDictionary<TKey, TValue>(source.ToDictionary(getKey, getValue));
+        }
+    }
+}

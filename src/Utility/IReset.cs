@@ -1,0 +1,7 @@
+namespace Utility
+{
+    public interface IReset
+    {
+        void Reset();
+    }
+}
