@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application (Unity engine host): the paths and version the project reads.
+// Stand-in for UnityEngine.Application (Unity engine host): the paths, version and language the project reads.
 using System.IO;
 
 namespace UnityEngine
@@ -12,5 +12,7 @@ namespace UnityEngine
             Path.Combine(Path.GetTempPath(), "GameSystem", "PersistentData");
 
         public static string version { get; set; } = "1.0";
+
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
     }
 }

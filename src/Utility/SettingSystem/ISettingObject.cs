@@ -5,5 +5,10 @@ namespace Utility.SettingSystem
     /// </summary>
     public interface ISettingObject
     {
+        string Key { get; }
+
+        string ShowName { get; }
+
+        Setting GetSetting(bool forceInit = false);
     }
 }

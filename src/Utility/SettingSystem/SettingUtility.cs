@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Utility.SettingSystem
+{
+    public static class SettingUtility
+    {
+        /// <summary>
+        /// The settings of the objects in order; skipNull leaves out null objects.
+        /// </summary>
+        public static IEnumerable<TSetting> TakeSettings<TSetting>(this IEnumerable<ISettingObject<TSetting>> settingObjects,
+            bool forceInit = false, bool skipNull = false) where TSetting : Setting
+        {
+            return settingObjects.Where(o => !skipNull || o != null).Select(o => o.GetSetting(forceInit));
+        }
+    }
+}
