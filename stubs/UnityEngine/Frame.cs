@@ -1,0 +1,43 @@
+// Stand-in for the Unity engine's player loop (not Unity API): one call steps one frame.
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Frame
+    {
+        /// <summary>
+        /// Sets Time, runs Start once, then Update, LateUpdate and FixedUpdate on the enabled
+        /// behaviours of every live GameObject.
+        /// </summary>
+        public static void Step(float deltaTime)
+        {
+            Time.deltaTime = Time.unscaledDeltaTime = Time.fixedUnscaledDeltaTime = deltaTime;
+            Time.time += deltaTime;
+            Time.frameCount++;
+
+            foreach (var message in new[] { "Start", "Update", "LateUpdate", "FixedUpdate" })
+            {
+                var behaviours = GameObject.m_live.ToArray().SelectMany(g => g.m_components.OfType<MonoBehaviour>().ToArray());
+                foreach (var behaviour in behaviours)
+                {
+                    if (!behaviour || !behaviour.enabled) continue;
+                    if (message == "Start")
+                    {
+                        if (behaviour.m_started) continue;
+                        behaviour.m_started = true;
+                    }
+
+                    behaviour.Invoke(message);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Steps the given number of frames of the same length.
+        /// </summary>
+        public static void Step(float deltaTime, int frames)
+        {
+            for (var i = 0; i < frames; i++) Step(deltaTime);
+        }
+    }
+}

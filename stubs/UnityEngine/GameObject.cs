@@ -1,0 +1,69 @@
+// Stand-in for UnityEngine.GameObject (Unity engine host): a scene object holding components and a
+// transform; every live one is stepped by Frame.Step.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal static readonly List<GameObject> m_live = new List<GameObject>();
+        internal readonly List<Component> m_components = new List<Component>();
+
+        public Transform transform { get; }
+        public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name)
+        {
+            this.name = name;
+            transform = (Transform)Attach(typeof(Transform));
+            m_live.Add(this);
+        }
+
+        public GameObject gameObject => this;
+
+        internal Component Attach(Type type)
+        {
+            var component = (Component)Activator.CreateInstance(type, true);
+            component.gameObject = this;
+            m_components.Add(component);
+            return component;
+        }
+
+        /// <summary>
+        /// Adds the component and runs its Awake and OnEnable at once.
+        /// </summary>
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
+        {
+            var component = Attach(type);
+            (component as MonoBehaviour)?.Awaken();
+            return component;
+        }
+
+        public T GetComponent<T>() => m_components.OfType<T>().FirstOrDefault();
+
+        public T[] GetComponents<T>() => m_components.OfType<T>().ToArray();
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            return transform.SelfAndDescendants().SelectMany(t => t.gameObject.m_components.OfType<T>()).ToArray();
+        }
+
+        internal override void OnDestroyObject()
+        {
+            foreach (var child in transform.m_children.ToArray()) child.gameObject.OnDestroyObject();
+            foreach (var component in m_components.ToArray()) component.OnDestroyObject();
+            transform.parent = null;
+            m_live.Remove(this);
+            base.OnDestroyObject();
+        }
+    }
+}
