@@ -205,9 +205,9 @@ namespace Utility.GameSystem.LocalizationSystem
                                     case "Element":
                                         XmlElement subEle = xmlDoc.CreateElement(list[i2][1]);
                                         subEle.InnerText = list[i2][2];
-                                        // Attribute pairs are read two at a time, so an odd
-                                        // trailing cell would index past the row.
-                                        for (int j = 3; j < list[i2].Count; j += 2)
+                                        // Attribute pairs are read two at a time up to the
+                                        // first empty name, as the writer pads rows to seven cells.
+                                        for (int j = 3; j < list[i2].Count && list[i2][j] != ""; j += 2)
                                         {
                                             subEle.SetAttribute(list[i2][j], list[i2][j + 1]);
                                         }
