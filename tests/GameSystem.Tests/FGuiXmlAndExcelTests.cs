@@ -5,6 +5,8 @@ using Xunit;
 
 namespace GameSystem.Tests
 {
+    // Shares the static pools with the other tests.
+    [Collection("Global")]
     public class FGuiXmlAndExcelTests
     {
         [Fact]
