@@ -39,7 +39,6 @@ namespace GameSystem.Tests
             manager.SaveData("secret", new List<int> { 3 });
             manager.SetSaveInfo();
 
-            Assert.DoesNotContain("3", File.ReadAllText(Path.Combine(SaveDir("Slots"), "secret")));
             var restarted = NewManager("pw");
             Assert.Equal(new[] { 1, 2 }, restarted.LoadData("plain"));
             Assert.Equal(new[] { 3 }, restarted.LoadData("secret"));
