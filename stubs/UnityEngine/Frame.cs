@@ -30,6 +30,9 @@ namespace UnityEngine
                     behaviour.Invoke(message);
                 }
             }
+
+            foreach (var source in GameObject.m_live.ToArray().SelectMany(g => g.GetComponents<AudioSource>())) source.Advance(deltaTime);
+            Input.EndFrame();
         }
 
         /// <summary>
