@@ -1,10 +1,5 @@
-using Utility.ConstraintSystem;
 using Utility.DataStruct;
-using Utility.ExtensionSystem;
-using Utility.Internal;
-using Utility.ObserverSystem;
 using Utility.PoolSystem;
-using Utility.RelationSystem;
 using Utility.TaskSystem;
 using Utility.UpdaterSystem;
 

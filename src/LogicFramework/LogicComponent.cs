@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Utility;
-using Utility.Logic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Utility.GeneralObject;
@@ -10,14 +9,11 @@ using EXP = System.Collections.Generic.KeyValuePair<string, Utility.DataStruct.D
 
 using Data = Utility.DataStruct.Data;
 
-using _ = Utility.GameSystem.LogicFramework.Internal.LogicObject_Internal;
 using Utility.GameSystem.LogicFramework.Internal;
 using Utility.DataStruct;
 
 namespace Utility.GameSystem.LogicFramework
 {
-    using Utility.GameSystem.LogicFramework.Events;
-
     /// <summary>
     /// This class is a helper class to simplify the reference expression for LogicEntity;
     /// </summary>
@@ -134,7 +130,7 @@ namespace Utility.GameSystem.LogicFramework
     }
 
 
-    public class C_LogicSettingLogic : Utility.GeneralObject.C_SettingLogic, Internal.ILogicComponent
+    public class C_LogicSettingLogic : Utility.GeneralObject.C_SettingLogic, ILogicComponent
     {
         void ILogicComponent.OnCollectComponents(OnCollectComponentContext context) => OnCollectComponents(context);
         bool ILogicComponent.OnQuery(OnQueryContext context) => OnQuery(context);
@@ -146,7 +142,7 @@ namespace Utility.GameSystem.LogicFramework
         /// ILogicComponent.
         /// </summary>
         protected virtual void OnCollectComponents(OnCollectComponentContext context) 
-        { if(Setting is Internal.ILogicComponent settingComponent) context.Add(settingComponent, "Setting"); }
+        { if(Setting is ILogicComponent settingComponent) context.Add(settingComponent, "Setting"); }
         /// <summary>
         /// The default handlers report unhandled, returning false, so subclasses override only what
         /// they respond to.

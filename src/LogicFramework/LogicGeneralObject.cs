@@ -125,6 +125,8 @@ namespace Utility.GameSystem.LogicFramework
             if (component is ILogicComponent)
             {
                 m_components_logic.Add(component);
+                // The graph node collects components once, so it must collect them again.
+                LogicCenterInternal.EntityGraph.GetNode<LogicEntityGraphNode>(Id)?.SetComponentsDirty();
             }
         }
 
@@ -135,6 +137,7 @@ namespace Utility.GameSystem.LogicFramework
             if (component is ILogicComponent)
             {
                 m_components_logic.Remove(component);
+                LogicCenterInternal.EntityGraph.GetNode<LogicEntityGraphNode>(Id)?.SetComponentsDirty();
             }
         }
 

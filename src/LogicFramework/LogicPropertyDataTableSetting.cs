@@ -3,17 +3,12 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
-using UnityEngine.Events;
 using Utility;
-using Utility.Logic;
 using Utility.SettingSystem;
 using Object = UnityEngine.Object;
 
 
 using Utility.GameSystem.LogicFramework.Internal;
-using Utility.GameSystem.LogicFramework.Actions;
-using Utility.GameSystem.LogicFramework.Events;
-using Utility.GameSystem.LogicFramework.Queries;
 using Utility.Events;
 using Utility.GeneralObject;
 

@@ -46,7 +46,7 @@ namespace Utility.GameSystem.LogicFramework
             return property + "@" + component + "_" + component2;
         }
 
-        public static string Concat_Key_Variant(string key, string variant)
+        public static string Concat_Key_Variant(this string key, string variant)
         {
             // A null or empty variant leaves the key unchanged. ("Fire", "2") gives "Fire#2".
             if (!variant.IsNullOrEmpty())
@@ -77,7 +77,7 @@ namespace Utility.GameSystem.LogicFramework
             return baseComponentShowName + "/" + componentShowName;
         }
 
-        public static string ConcatShowName_ShowName_Variant(string showName, string variant)
+        public static string ConcatShowName_ShowName_Variant(this string showName, string variant)
         {
             if (!variant.IsNullOrEmpty())
             {

@@ -31,5 +31,53 @@ namespace Utility
 
             void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
         }
+
+        public static Set<T> SpawnSet<T>()
+        {
+            return SimplePools.Spawn<Set<T>>();
+        }
+
+        public static Dict<TKey, TValue> SpawnDict<TKey, TValue>()
+        {
+            return SimplePools.Spawn<Dict<TKey, TValue>>();
+        }
+
+        public static Queue<T> SpawnQueue<T>()
+        {
+            return SimplePools.Spawn<Queue<T>>();
+        }
+
+        public class Set<T> : HashSet<T>, IDisposable, IPoolItem
+        {
+            public void Dispose() => SimplePools.Despawn(this);
+
+            void IPoolItem.OnSpawn(PoolEventContext context)
+            {
+            }
+
+            void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
+        }
+
+        public class Dict<TKey, TValue> : Dictionary<TKey, TValue>, IDisposable, IPoolItem
+        {
+            public void Dispose() => SimplePools.Despawn(this);
+
+            void IPoolItem.OnSpawn(PoolEventContext context)
+            {
+            }
+
+            void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
+        }
+
+        public class Queue<T> : System.Collections.Generic.Queue<T>, IDisposable, IPoolItem
+        {
+            public void Dispose() => SimplePools.Despawn(this);
+
+            void IPoolItem.OnSpawn(PoolEventContext context)
+            {
+            }
+
+            void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Utility.DataStructure;
 
 namespace Utility
 {
@@ -48,6 +49,36 @@ namespace Utility
             this IEnumerable<TSource> source, Func<TSource, TKey> getKey, Func<TSource, TValue> getValue)
         {
             return new ReadOnlyDictionary<TKey, TValue>(source.ToDictionary(getKey, getValue));
+        }
+
+        /// <summary>
+        /// Adds the items; a null source adds nothing.
+        /// </summary>
+        public static void AddRangeOrNull<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            if (items == null) return;
+            foreach (var item in items) collection.Add(item);
+        }
+
+        /// <summary>
+        /// A read-only copy of the items.
+        /// </summary>
+        public static ReadOnlyCollection<T> ToReadOnly<T>(this IEnumerable<T> items)
+        {
+            return new ReadOnlyCollection<T>(items.ToList());
+        }
+
+        /// <summary>
+        /// A read-only view of the set that follows its changes.
+        /// </summary>
+        public static ReadOnlySet<T> ToReadOnly<T>(this HashSet<T> set)
+        {
+            return new ReadOnlySet<T>(set);
+        }
+
+        public static ReadOnlySet<T> ToReadOnlySet<T>(this IEnumerable<T> items)
+        {
+            return new ReadOnlySet<T>(new HashSet<T>(items));
         }
     }
 }

@@ -7,5 +7,7 @@ namespace Utility
         public static bool IsNullOrWhiteSpace(this string str) => string.IsNullOrWhiteSpace(str);
 
         public static bool NotNullOrWhiteSpace(this string str) => !string.IsNullOrWhiteSpace(str);
+
+        public static bool NotNullOrEmpty(this string str) => !string.IsNullOrEmpty(str);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Utility.DebugSystem.Logger;
 using Utility.PoolSystem;
 using Utility.TaskSystem;
 using Debug = UnityEngine.Debug;

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using Utility.GraphSystem;
 using Utility.PoolSystem;
-using Utility.Serialization;
 
 namespace Utility.GameSystem.LogicFramework.Internal
 {
@@ -535,6 +534,8 @@ namespace Utility.GameSystem.LogicFramework.Internal
                     // and then by B from those. Each step's set drops duplicates.
                     if (relationSetting.IsShortcut)
                     {
+                        // Reset also empties the entity list built from the old nodes.
+                        relationNodes.Reset();
                         relationNodes.cachedVersionNumber = Graph.StructureVersionNumber;
 
                         var list = relationNodes.list;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Utility.AssetSystem;
 using Utility.DataStruct;
-using Utility.EventSystem;
 using Utility.FilterSystem;
 using Utility.PoolSystem;
 using Utility.TaskSystem;

@@ -42,5 +42,14 @@ namespace Utility.PoolSystem
                 stack.Push(obj);
             }
         }
+
+        /// <summary>
+        /// Despawns every item of the collection, then empties it.
+        /// </summary>
+        public static void ClearCollection<T>(ICollection<T> collection)
+        {
+            foreach (var item in collection) Despawn(item);
+            collection.Clear();
+        }
     }
 }

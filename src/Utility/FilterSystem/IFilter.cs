@@ -1,0 +1,7 @@
+namespace Utility.FilterSystem
+{
+    public interface IFilter<in T>
+    {
+        bool Match(T item);
+    }
+}
