@@ -15,12 +15,14 @@ namespace Utility.GameSystem.AudioSystem
         public AudioMixerGroup audioMixerGroup;
 
         /// <summary>
-        /// The mixer group is set after AddComponent, where Awake has already run.
+        /// AddComponent has run Awake before the mixer group is set, so Awake runs again to route
+        /// the player's own source to the group.
         /// </summary>
         public static AudioPlayer CreatePlayer(string name, AudioMixerGroup mixerGroup)
         {
             AudioPlayer player = new GameObject(name).AddComponent<AudioPlayer>();
             player.audioMixerGroup = mixerGroup;
+            player.Awake();
             return player;
         }
 

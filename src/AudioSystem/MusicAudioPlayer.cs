@@ -24,6 +24,7 @@ namespace Utility.GameSystem.AudioSystem
         {
             MusicAudioPlayer player = new GameObject(name).AddComponent<MusicAudioPlayer>();
             player.audioMixerGroup = mixerGroup;
+            player.Awake();
             return player;
         }
 

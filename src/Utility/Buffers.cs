@@ -21,7 +21,23 @@ namespace Utility
             return list;
         }
 
+        public static Set<T> SpawnSet<T>()
+        {
+            return SimplePools.Spawn<Set<T>>();
+        }
+
         public class List<T> : System.Collections.Generic.List<T>, IDisposable, IPoolItem
+        {
+            public void Dispose() => SimplePools.Despawn(this);
+
+            void IPoolItem.OnSpawn(PoolEventContext context)
+            {
+            }
+
+            void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
+        }
+
+        public class Set<T> : HashSet<T>, IDisposable, IPoolItem
         {
             public void Dispose() => SimplePools.Despawn(this);
 

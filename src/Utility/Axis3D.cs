@@ -1,0 +1,9 @@
+namespace Utility
+{
+    public enum Axis3D
+    {
+        X,
+        Y,
+        Z,
+    }
+}
