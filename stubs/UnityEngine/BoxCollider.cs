@@ -34,8 +34,9 @@ namespace UnityEngine
                 if (near > far) return false;
             }
 
+            // As in Unity, a ray that starts inside the box does not hit it.
             distance = near;
-            return true;
+            return near > 0;
         }
 
         private static float Get(Vector3 v, int axis) => axis == 0 ? v.x : axis == 1 ? v.y : v.z;

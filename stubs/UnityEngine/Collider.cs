@@ -4,8 +4,8 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         /// <summary>
-        /// True when the ray origin + direction * distance meets the shape at some distance of 0 or
-        /// more, the nearest one (not Unity API).
+        /// True when the ray meets the shape ahead of its origin, at origin + direction * distance
+        /// for the nearest such distance (not Unity API).
         /// </summary>
         internal abstract bool Raycast(Vector3 origin, Vector3 direction, out float distance);
     }
