@@ -21,6 +21,11 @@ namespace Utility
             return list;
         }
 
+        public static Set<T> SpawnSet<T>()
+        {
+            return SimplePools.Spawn<Set<T>>();
+        }
+
         public class List<T> : System.Collections.Generic.List<T>, IDisposable, IPoolItem
         {
             public void Dispose() => SimplePools.Despawn(this);
@@ -30,11 +35,6 @@ namespace Utility
             }
 
             void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
-        }
-
-        public static Set<T> SpawnSet<T>()
-        {
-            return SimplePools.Spawn<Set<T>>();
         }
 
         public static Dict<TKey, TValue> SpawnDict<TKey, TValue>()
