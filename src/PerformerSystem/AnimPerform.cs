@@ -6,18 +6,18 @@ namespace Utility.GameSystem.PerformerSystem
     {
         public void OnEnter(AnimatorStateInfo stateInfo)
         {
-            switch (Setting.Type)
+            switch (Setting.SettingObject.animType)
             {
                 // For a looping type, stale exit triggers are cleared on entry so that a trigger
                 // set earlier does not end the new loop at once.
-                case PerformType.循环时间:
+                case PerformSetting.AnimTypes.ThreePhase:
                     foreach (var animator in PerformerInternal.AnimatorList)
                     {
                         animator.ResetTrigger("ExitActionTrigger");
                     }
 
                     break;
-                case PerformType.长短时间:
+                case PerformSetting.AnimTypes.Simple:
                 default:
                     break;
             }

@@ -1,5 +1,4 @@
 using System;
-using Toolbox;
 using UnityEngine;
 using Utility.PoolSystem;
 

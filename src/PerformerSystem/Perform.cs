@@ -22,13 +22,13 @@ namespace Utility.GameSystem.PerformerSystem
 
         public static Perform Spawn(Performer performer, PerformSetting setting)
         {
-            // Only Anim, LookAt and State types are handled; any other type leaves perform null,
-            // and the next assignment throws.
+            // Action and Pose make an anim perform and State a state perform; any other type
+            // leaves perform null, and the next assignment throws.
             Perform perform = null;
             switch (setting.Type)
             {
-                case PerformSetting.Types.Anim:
-                case PerformSetting.Types.LookAt:
+                case PerformSetting.Types.Action:
+                case PerformSetting.Types.Pose:
                     perform = SimplePools.Spawn<AnimPerform>();
                     break;
                 case PerformSetting.Types.State:
@@ -207,10 +207,9 @@ namespace Utility.GameSystem.PerformerSystem
                         // first trigger that uses this setting; later triggers use GetTargetCount.
                         vfxSpawn.FollowTarget =
                             false; // 跟随目标仅在首次创建特效时使用
-                        // Example: 7 targets with a group size of 3 gives 7/3 = 2 groups of 3; the
-                        // last target is not covered because the division truncates. Clamp keeps
-                        // at least one group.
-                        var groupCount = NumberEX.Clamp(count / targetCounter, 1);
+                        // Example: 7 targets with a group size of 3 gives 3 groups, the last of 1.
+                        // Clamp keeps at least one group.
+                        var groupCount = NumberEX.Clamp((count + targetCounter - 1) / targetCounter, 1);
                         for (var g = 0; g < groupCount; g++)
                         {
                             var groupStart = g * targetCounter;
@@ -224,7 +223,7 @@ namespace Utility.GameSystem.PerformerSystem
                                 groupCount2 = count - groupStart;
 
                             var vfx = PerformerInternal.SpawnVFX(this, vfxSpawn) as TargetedPerformObject;
-                            if (vfx != null)
+                            if (vfx != null && !TargetList.IsEmpty())
                             {
                                 vfx.SetTargets(TargetList.GetRange(groupStart, groupCount2));
                                 vfx.SetPreferTarget(vfxSpawn.TargetPrefer);
@@ -246,7 +245,7 @@ namespace Utility.GameSystem.PerformerSystem
                             for (var v = 0; v < oneTargetVfxCount; v++)
                             {
                                 var vfx = PerformerInternal.SpawnVFX(this, vfxSpawn) as TargetedPerformObject;
-                                if (vfx != null)
+                                if (vfx != null && !TargetList.IsEmpty())
                                 {
                                     vfx.SetTargets(TargetList[j]);
                                     vfxList.Add(vfx);
@@ -273,7 +272,7 @@ namespace Utility.GameSystem.PerformerSystem
                     {
                         // 多个特效作用多个目标
                         var targetCounter = vfxSpawn.GetTargetCount();
-                        var groupCount = NumberEX.Clamp(count / targetCounter, 1);
+                        var groupCount = NumberEX.Clamp((count + targetCounter - 1) / targetCounter, 1);
                         var oneTargetVfxCount = vfxSpawn.GetOneTargetVFXCount();
                         for (var g = 0; g < groupCount; g++)
                         {
@@ -291,7 +290,7 @@ namespace Utility.GameSystem.PerformerSystem
                                 for (var v = 0; v < oneTargetVfxCount; v++)
                                 {
                                     var vfx = PerformerInternal.SpawnVFX(this, vfxSpawn) as TargetedPerformObject;
-                                    if (vfx != null)
+                                    if (vfx != null && !TargetList.IsEmpty())
                                     {
                                         // GetRange builds a new list for every effect; the item it
                                         // yields is TargetList[groupStart + j2].
@@ -360,7 +359,7 @@ namespace Utility.GameSystem.PerformerSystem
                             for (var v = 0; v < oneTargetVfxCount; v++)
                             {
                                 var vfx = PerformerInternal.SpawnVFX(this, vfxSpawn) as TargetedPerformObject;
-                                if (vfx != null)
+                                if (vfx != null && !TargetList.IsEmpty())
                                 {
                                     vfx.SetTargets(TargetList[j]);
                                     vfxList.Add(vfx);
@@ -389,7 +388,7 @@ namespace Utility.GameSystem.PerformerSystem
                     {
                         // 多个特效作用多个目标
                         var targetCounter = vfxSpawn.GetTargetCount();
-                        var groupCount = NumberEX.Clamp(count / targetCounter, 1);
+                        var groupCount = NumberEX.Clamp((count + targetCounter - 1) / targetCounter, 1);
                         var oneTargetVfxCount = vfxSpawn.GetOneTargetVFXCount();
                         for (var group = 0; group < groupCount; group++)
                         {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Toolbox;
 using UnityEngine;
-using Utility.MonobehaviourSystem;
 using Utility.PoolSystem;
 using Utility.UpdaterSystem;
 using Utility.Random;

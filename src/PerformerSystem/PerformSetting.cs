@@ -241,9 +241,7 @@ namespace Utility.GameSystem.PerformerSystem
             }
             else
             {
-                // The upper bound is Count itself, so an index past the end still reaches Count
-                // and the access below throws.
-                index = index.Clamp(0, SettingObject.animSettings.Count);
+                index = index.Clamp(0, SettingObject.animSettings.Count - 1);
                 return SettingObject.animSettings[index].anim.length;
             }
         }

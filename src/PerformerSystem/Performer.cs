@@ -23,7 +23,7 @@ namespace Utility.GameSystem.PerformerSystem
         /// </summary>
         public static Performer Spawn(PerformerSetting setting)
         {
-            return UnityPools.Spawn(setting.Prefab);
+            return UnityPools.Spawn<Performer>(setting.Prefab);
         }
 
         #region Setting
@@ -202,8 +202,14 @@ namespace Utility.GameSystem.PerformerSystem
                 EnterPose(Setting.DefaultPose);
         }
 
+        private readonly Updater m_updater = new Updater();
+
         private void Update()
-        {}
+        {
+            // Driven like PerformObject.Update: local time is scaled by TimeScale.
+            m_updater.Update(Time.deltaTime * TimeScale);
+            m_updater.UpdateTarget(this);
+        }
 
         private void OnEnable()
         {

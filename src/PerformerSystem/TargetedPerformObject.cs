@@ -75,7 +75,7 @@ namespace Utility.GameSystem.PerformerSystem
       m_companyPerformObjects.Clear();
       foreach (var e in CompanyPerformObjects)
       {
-        var perform = PerformObject.Spawn(this, e.GetComponent<VFXPerformObject>());
+        var perform = PerformObject.Spawn(this, e.GetComponent<VFXPerformObject>(), false);
         m_companyPerformObjects.Add(perform.gameObject);
       }
 

@@ -80,5 +80,10 @@ namespace Utility
         {
             return new ReadOnlySet<T>(new HashSet<T>(items));
         }
+
+        public static bool IsEmpty<T>(this ICollection<T> collection)
+        {
+            return collection.Count == 0;
+        }
     }
 }

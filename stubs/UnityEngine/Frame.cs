@@ -20,7 +20,7 @@ namespace UnityEngine
                 var behaviours = GameObject.m_live.ToArray().SelectMany(g => g.m_components.OfType<MonoBehaviour>().ToArray());
                 foreach (var behaviour in behaviours)
                 {
-                    if (!behaviour || !behaviour.enabled) continue;
+                    if (!behaviour || !behaviour.enabled || !behaviour.gameObject.activeInHierarchy) continue;
                     if (message == "Start")
                     {
                         if (behaviour.m_started) continue;

@@ -44,7 +44,8 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             var component = Attach(type);
-            (component as MonoBehaviour)?.Awaken();
+            // On an inactive object Awake waits until it is activated, as in Unity.
+            if (activeInHierarchy) (component as MonoBehaviour)?.Awaken();
             return component;
         }
 
@@ -64,6 +65,28 @@ namespace UnityEngine
             transform.parent = null;
             m_live.Remove(this);
             base.OnDestroyObject();
+        }
+
+        public bool activeSelf { get; private set; } = true;
+
+        public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+        /// <summary>
+        /// Turning it on runs Awake (first time) or OnEnable on the behaviours below that become
+        /// active; turning it off runs OnDisable. An inactive object is not stepped by Frame.Step.
+        /// </summary>
+        public void SetActive(bool value)
+        {
+            if (activeSelf == value) return;
+            // The behaviours that are active in the hierarchy while this one is on change state.
+            activeSelf = true;
+            var changed = activeInHierarchy ? GetComponentsInChildren<MonoBehaviour>().Where(b => b.gameObject.activeInHierarchy).ToArray() : new MonoBehaviour[0];
+            activeSelf = value;
+            foreach (var behaviour in changed)
+            {
+                if (value && !behaviour.m_awoken) behaviour.Awaken();
+                else if (behaviour.enabled) behaviour.Invoke(value ? "OnEnable" : "OnDisable");
+            }
         }
     }
 }

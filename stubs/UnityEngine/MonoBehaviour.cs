@@ -11,9 +11,11 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> m_methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal bool m_started;
+        internal bool m_awoken;
 
         internal void Awaken()
         {
+            m_awoken = true;
             Invoke("Awake");
             if (enabled) Invoke("OnEnable");
         }

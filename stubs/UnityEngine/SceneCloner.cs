@@ -22,13 +22,17 @@ namespace UnityEngine
                 CopyFields(pair.Key, pair.Value, map);
             }
 
-            foreach (var behaviour in map.Values.OfType<MonoBehaviour>().ToArray()) behaviour.Awaken();
+            foreach (var behaviour in map.Values.OfType<MonoBehaviour>().ToArray())
+            {
+                if (behaviour.gameObject.activeInHierarchy) behaviour.Awaken();
+            }
             return map[original];
         }
 
         private static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
             var copy = new GameObject(source.name) { layer = source.layer, tag = source.tag };
+            if (!source.activeSelf) copy.SetActive(false);
             map[source] = copy;
             map[source.transform] = copy.transform;
             copy.transform.parent = parent;

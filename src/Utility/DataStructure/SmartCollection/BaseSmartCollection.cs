@@ -7,7 +7,7 @@ namespace Utility.DataStructure.SmartCollection
     /// A collection that brings itself up to date (OnUpdate) before it is read. Update is
     /// re-entrant: a call made while updating does nothing.
     /// </summary>
-    public abstract class BaseSmartCollection<T> : IEnumerable<T>
+    public abstract partial class BaseSmartCollection<T> : IEnumerable<T>
     {
         private readonly List<T> m_items = new List<T>();
         private bool m_updating;

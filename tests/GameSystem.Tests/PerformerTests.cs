@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Utility;
+using Utility.GameSystem.PerformerSystem;
+using Xunit;
+using Relations = Utility.GameSystem.PerformerSystem.PerformVFXSetting.TargetRelationTypes;
+using Prefers = Utility.GameSystem.PerformerSystem.PerformVFXSetting.TargetPreferTypes;
+
+namespace GameSystem.Tests
+{
+    [Collection("Global")]
+    public class PerformerTests
+    {
+        private static string Trigger(string type, string key) => $$"""{"type":"{{type}}","key":"{{key}}"}""";
+
+        // Poses Walk and Idle, action Atk (a 1 s clip; at 0.5 s it plays Swing and raises Hit,
+        // which spawns an effect at the hand until Atk exits), state Burn (1 s; red body for 0.5 s;
+        // Sizzle at 0.5 s) and state Shoot (Fire spawns a flight, Hit a follower).
+        private static readonly string HeroJson = $$$"""
+            {"$type":"Utility.GameSystem.PerformerSystem.PerformerSettingObject, Utility.GameSystem",
+             "customEvents":["Hit","Fire"],"defaultPerform":"Idle","performs":[
+              {"key":"Walk","type":"Pose","animSettings":[{"anim":{"m_Length":1}}]},
+              {"key":"Idle","type":"Pose","animSettings":[{"anim":{"m_Length":2}}]},
+              {"key":"Atk","type":"Action","animType":"ThreePhase","animSettings":[{"anim":{"m_Length":1}}],
+               "customTimePoints":[{"key":"Strike","time":0.5}],
+               "sfxSettings":[{"audioClip":{"m_Name":"Swing"},"trigger_start":{{{Trigger("TimePoint", "Strike")}}}}],
+               "eventSettings":[{"eventKey":"Hit","trigger_start":{{{Trigger("TimePoint", "Strike")}}}}],
+               "vfxSettings":[{"spawnAnchor":"Body/Hand","despawnType":"ByEvent","trigger_start":{{{Trigger("Event", "Hit")}}}}]},
+              {"key":"Burn","type":"State","defaultLength":1,"customTimePoints":[{"key":"Tick","time":0.5}],
+               "sfxSettings":[{"audioClip":{"m_Name":"Sizzle"},"trigger_start":{{{Trigger("TimePoint", "Tick")}}}}],
+               "materialSettings":[{"material":{"m_Name":"Red"},"spawnAnchor":"Body","despawnType":"ByTime","despawnTime":0.5}]},
+              {"key":"Shoot","type":"State","vfxSettings":[{"trigger_start":{{{Trigger("Event", "Fire")}}}},
+               {"trigger_start":{{{Trigger("Event", "Hit")}}}}]}]}
+            """;
+
+        /// <summary>
+        /// A game's performer type: shows effects, and keeps the ones it spawns for the test.
+        /// </summary>
+        public class HeroPerformer : Performer
+        {
+            public readonly List<VFXPerformObject> spawned = new List<VFXPerformObject>();
+
+            public override bool EnableVFX => true;
+
+            protected override VFXPerformObject SpawnVFX(Perform perform, PerformVFXSetting vfx)
+            {
+                var obj = base.SpawnVFX(perform, vfx);
+                spawned.Add(obj);
+                return obj;
+            }
+        }
+
+        // The asset is loaded from JSON; the prefabs it names are built here, inactive as assets are.
+        private static HeroPerformer SpawnHero(TestScene scene)
+        {
+            Resources.Folder = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(Resources.Folder, "Hero.json"), HeroJson);
+            var asset = Resources.Load<PerformerSettingObject>("Hero");
+
+            var prefab = scene.Add("Hero");
+            prefab.SetActive(false);
+            prefab.AddComponent<AudioSource>();
+            var body = new GameObject("Body");
+            body.transform.SetParent(prefab.transform);
+            body.AddComponent<Renderer>().sharedMaterials = new[] { new Material { name = "Blue" } };
+            new GameObject("Hand").transform.SetParent(body.transform);
+            body.transform.Find("Hand").localPosition = new Vector3(1, 2, 0);
+            var performer = prefab.AddComponent<HeroPerformer>();
+            var link = prefab.AddComponent<PerformerAnimator>();
+            (link.performer, link.animator) = (performer, prefab.AddComponent<Animator>());
+            ((IPerformerInternal)performer).SettingObj = asset;
+            ((IPerformerInternal)performer).AnimatorList.Add(link.animator);
+            asset.generated.prefab = prefab;
+
+            var follower = Effect<FollowPerformObject>(scene);
+            (follower.IsFollow, follower.IsHardFollow) = (true, true);
+            asset.performs[2].vfxSettings[0].prefab = asset.performs[4].vfxSettings[1].prefab = follower;
+            return scene.Add(Performer.Spawn(asset.GetSetting()) as HeroPerformer);
+        }
+
+        private static T Effect<T>(TestScene scene) where T : VFXPerformObject
+        {
+            var prefab = scene.Add(typeof(T).Name);
+            prefab.SetActive(false);
+            var effect = prefab.AddComponent<T>();
+            if (effect is TargetedPerformObject flight)
+                (flight.CompanyPerformObjects, flight.HitPerformGameObjects) = (new List<GameObject>(), new List<GameObject>());
+            return effect;
+        }
+
+        [Fact]
+        public void Performer_SpawnsInItsDefaultPose_AndRunsActionsWithTheirTimePointsTriggersAndSpeed()
+        {
+            using var scene = new TestScene();
+            var hero = SpawnHero(scene);
+            var animator = hero.GetComponent<Animator>();
+            Assert.Equal((1, "Idle"), (animator.GetInteger("PoseIndex"), hero.CurrentPose.Setting.Key));
+            hero.EnterPose("Walk");
+            Assert.Equal(0, animator.GetInteger("PoseIndex"));
+            Assert.True(hero.IsInPose("Walk"));
+
+            hero.EnterAction("Atk");
+            Assert.Equal((2, true), (animator.GetInteger("NextActionIndex"), animator.GetBool("NextActionTrigger")));
+            // The animator plays the action's state, whose script runs the perform.
+            var state = ScriptableObject.CreateInstance<PerformerAnimatorStateScript>();
+            state.performKey = "Atk";
+            state.OnStateEnter(animator, default, 0);
+            Assert.True(hero.IsInAction("Atk"));
+            state.OnStateUpdate(animator, new AnimatorStateInfo { normalizedTime = 0.6f }, 0);
+            Assert.Equal("Swing", hero.GetComponent<AudioSource>().PlayedOneShots.Single().clip.name);
+            var effect = Assert.Single(hero.spawned);
+            TestScene.Near(hero.GetTransform("Body/Hand").position, effect.transform.position);
+
+            hero.ExitAction();
+            Assert.Equal((-1, true), (animator.GetInteger("NextActionIndex"), animator.GetBool("ExitActionTrigger")));
+            state.OnStateExit(animator, default, 0);
+            Assert.False(effect.gameObject.activeSelf);
+
+            hero.TimeScale = 0.5f;
+            hero.AnimSpeed = 3;
+            Assert.Equal(1.5f, animator.GetFloat("AnimSpeed"));
+        }
+
+        [Fact]
+        public void EnterState_CountsDownOverFrames_WithItsTimedTriggers_AndRepeatsByMode()
+        {
+            using var scene = new TestScene();
+            var hero = SpawnHero(scene);
+            var renderer = hero.GetTransform("Body").GetComponent<Renderer>();
+            hero.EnterState("Burn");
+            Assert.Equal("Red", renderer.sharedMaterials[0].name);
+            Frame.Step(0.1f, 6);
+            Assert.Equal(("Blue", "Sizzle"), (renderer.sharedMaterials[0].name, hero.GetComponent<AudioSource>().PlayedOneShots.Last().clip.name));
+            Assert.True(hero.IsInState("Burn"));
+            Frame.Step(0.1f, 5);
+            Assert.False(hero.IsInState("Burn"));
+
+            // A state with 1 s left entered again for 2 s: the lifetimes each mode leaves.
+            var expected = new Dictionary<PerformSetting.StateRepeatModes, float[]>
+            {
+                [PerformSetting.StateRepeatModes.Reenter] = new[] { 2f },
+                [PerformSetting.StateRepeatModes.Ignore] = new[] { 1f },
+                [PerformSetting.StateRepeatModes.Independent] = new[] { 1f, 2f },
+                [PerformSetting.StateRepeatModes.AddLength] = new[] { 3f },
+                [PerformSetting.StateRepeatModes.OverrideLength] = new[] { 2f },
+                [PerformSetting.StateRepeatModes.TakeLongerLength] = new[] { 2f },
+                [PerformSetting.StateRepeatModes.TakeShorterLength] = new[] { 1f },
+            };
+            foreach (var (mode, lifetimes) in expected)
+            {
+                hero.Setting.GetPerform("Burn").SettingObject.stateRepeatMode = mode;
+                hero.EnterState("Burn", 1);
+                hero.EnterState("Burn", 2);
+                Assert.Equal(lifetimes, hero.GetStates("Burn").Select(s => s.LifeCountdown));
+                Frame.Step(0.25f, 13);
+                Assert.Equal(0, hero.GetStateCount());
+            }
+        }
+
+        [Fact]
+        public void EffectObjects_FollowTheirTarget_AndFlightsReachTheirsAndHitThem()
+        {
+            using var scene = new TestScene();
+            var hero = SpawnHero(scene);
+            var target = scene.Add("Target", new Vector3(0, 0, 10)).transform;
+            var shoot = hero.EnterState("Shoot", -1);
+            shoot.TargetList.Add(new PosRef(target));
+            hero.InvokeEvent("Hit");
+            var follower = (FollowPerformObject)hero.spawned.Single();
+            follower.SetTarget(target);
+            target.position = new Vector3(3, 0, 10);
+            Frame.Step(0.02f);
+            TestScene.Near(target.position, follower.transform.position);
+
+            var flights = new TargetedPerformObject[]
+            {
+                Effect<LinearTargetedPerformObject>(scene), Effect<LinearScaleTargetedPerformObject>(scene),
+                Effect<Bezier3TargetedPerformObject>(scene), Effect<RandomBezier3TargetedPerformObject>(scene),
+                Effect<ParabolicTargetedPerformObject>(scene), Effect<RandomParabolicTargetedPerformObject>(scene),
+                Effect<TestParabolicTargetedPerformObject>(scene),
+            };
+            // Its steps are not cut at the target, so the hit distance must span one.
+            flights[6].MinDistance = 0.5f;
+            foreach (var prefab in flights)
+            {
+                hero.Setting.GetPerform("Shoot").SettingObject.vfxSettings[0].prefab = prefab;
+                hero.InvokeEvent("Fire");
+                var flight = (TargetedPerformObject)hero.spawned.Last();
+                List<Transform> hit = null;
+                var (hitAt, scale) = (Vector3.zero, Vector3.zero);
+                flight.ActionOnHitTarget = t => (hit, hitAt, scale) = (t, flight.transform.position, flight.transform.localScale);
+                for (var i = 0; i < 200 && hit == null; i++) Frame.Step(0.01f);
+
+                Assert.Same(target, Assert.Single(hit));
+                // A beam stays at its start and is stretched to the target.
+                var reach = prefab is LinearScaleTargetedPerformObject ? scale.z : Vector3.Distance(Vector3.zero, hitAt);
+                Assert.True(Math.Abs(reach - target.position.magnitude) <= flight.MinDistance, $"{prefab.name} reached {reach}");
+            }
+        }
+
+        [Fact]
+        public void SpawnedEffects_GroupTheTargets_PreferAsNamed_AndStillSpawnWithNoTarget()
+        {
+            using var scene = new TestScene();
+            var hero = SpawnHero(scene);
+            var vfx = hero.Setting.GetPerform("Shoot").SettingObject.vfxSettings[0];
+            (vfx.prefab, vfx.targetRelationType, vfx.targetCount) = (Effect<LinearTargetedPerformObject>(scene), Relations.OneToMany, 4);
+            var shoot = hero.EnterState("Shoot", -1);
+            foreach (var z in new[] { 7, 4, 10, 5, 20, 21, 22, 23, 30 }) shoot.TargetList.Add(new PosRef(new Vector3(0, 0, z)));
+
+            // Nine targets in groups of four: the last effect takes the one left.
+            foreach (var (prefer, z) in new[] { (Prefers.First, 7), (Prefers.Last, 5), (Prefers.Closest, 4), (Prefers.Farthest, 10) })
+            {
+                vfx.targetPrefer = prefer;
+                hero.spawned.Clear();
+                hero.InvokeEvent("Fire");
+                Frame.Step(0.01f);
+                Assert.Equal(new[] { 4, 4, 1 }, hero.spawned.Select(f => ((TargetedPerformObject)f).PosRefs.Count));
+                Assert.Equal(z, ((TargetedPerformObject)hero.spawned[0]).TargetPosition.z);
+            }
+
+            shoot.TargetList.Clear();
+            foreach (var relation in Enum.GetValues<Relations>())
+            {
+                vfx.targetRelationType = relation;
+                hero.spawned.Clear();
+                hero.InvokeEvent("Fire");
+                Assert.Single(hero.spawned);
+            }
+
+            // An index past the last clip reads the last clip.
+            Assert.Equal(1, hero.GetActionLength("Atk", 5));
+        }
+    }
+}
