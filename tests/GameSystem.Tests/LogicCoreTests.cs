@@ -15,6 +15,9 @@ namespace GameSystem.Tests
 {
     public enum TSide { Red, Blue }
 
+    [Flags]
+    public enum TMark { None = 0, A = 1, B = 2 }
+
     // The categories a game would define: a team of units, each carrying items.
     [LogicDefinition("TTeam", "队伍")]
     public class TTeam : LogicGeneralObject<TTeam>
@@ -246,6 +249,28 @@ namespace GameSystem.Tests
             Assert.Contains("[C]<b>Entity</b>", log);
             Assert.Contains("Add <b>Max_Base</b>: 150", log);
             Assert.Contains("<b>Result</b>: 150 => 150", log);
+        }
+
+        [Fact]
+        public void DataRules_CombinersFoldFromNullAndDataKeepsItsType()
+        {
+            Data Fold(string combiner, params Data[] items) => items.Aggregate(Data.Null, (a, b) => DataCombinerCenter.Get(combiner)(a, b));
+            Assert.Equal(7, Fold("Add", 3, 4).AsDouble());
+            Assert.Equal(6, Fold("Multiply", 2, 3).AsDouble());
+            Assert.Equal(2, Fold("TakeMin", 5, 2, Data.Null).AsDouble());
+            Assert.False(Fold("And", true, false).AsBool(true));
+            Assert.Equal(TMark.A | TMark.B, Fold("Or", TMark.A, TMark.B).AsEnum<TMark>());
+            Assert.Equal("Blue", ((Data)TSide.Blue).ToString());
+            Assert.Equal(5, Data.Clamp(9, Data.Null, 5).AsDouble());
+            Assert.True(Data.Clamp(Data.Null, 0, 5).IsNull);
+            Assert.Equal(-3, NumberEX.Round(-2.5, RoundTypes.ByAbs));
+            Assert.Equal(2.5, NumberEX.Round(2.5, default));
+
+            var id = Guid.NewGuid();
+            Assert.Equal(id, ((Data)id.ToString()).AsGuid());
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { (Data)1.5, TSide.Blue, id, Data.Null });
+            var back = Newtonsoft.Json.JsonConvert.DeserializeObject<Data[]>(json);
+            Assert.Equal(new[] { "1.5", "Blue", id.ToString(), "Null" }, back.Select(d => d.ToString()));
         }
     }
 }

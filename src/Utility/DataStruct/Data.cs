@@ -67,9 +67,12 @@ namespace Utility.DataStruct
             };
         }
 
-        public static Data New(IEnumerable<Guid> value)
+        /// <summary>
+        /// The Guid group of the items' ids.
+        /// </summary>
+        public static Data New(IEnumerable<IGuid> group)
         {
-            return new Data { type = Types.GuidArray, guids = value.ToArray() };
+            return new Data { type = Types.GuidArray, guids = group.Select(item => item.Id).ToArray() };
         }
 
         /// <summary>
@@ -85,7 +88,6 @@ namespace Utility.DataStruct
                 case string s: return s;
                 case Enum e: return New(e);
                 case Guid g: return g;
-                case IEnumerable<Guid> group: return New(group);
                 case IConvertible _: return Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 default: throw new ArgumentException($"Cannot parse {value.GetType()} into Data");
             }
