@@ -21,6 +21,11 @@ namespace Utility
             return list;
         }
 
+        public static Set<T> SpawnSet<T>()
+        {
+            return SimplePools.Spawn<Set<T>>();
+        }
+
         public class List<T> : System.Collections.Generic.List<T>, IDisposable, IPoolItem
         {
             public void Dispose() => SimplePools.Despawn(this);
@@ -32,9 +37,15 @@ namespace Utility
             void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
         }
 
-        public static Set<T> SpawnSet<T>()
+        public class Set<T> : HashSet<T>, IDisposable, IPoolItem
         {
-            return SimplePools.Spawn<Set<T>>();
+            public void Dispose() => SimplePools.Despawn(this);
+
+            void IPoolItem.OnSpawn(PoolEventContext context)
+            {
+            }
+
+            void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
         }
 
         public static Dict<TKey, TValue> SpawnDict<TKey, TValue>()
@@ -45,17 +56,6 @@ namespace Utility
         public static Queue<T> SpawnQueue<T>()
         {
             return SimplePools.Spawn<Queue<T>>();
-        }
-
-        public class Set<T> : HashSet<T>, IDisposable, IPoolItem
-        {
-            public void Dispose() => SimplePools.Despawn(this);
-
-            void IPoolItem.OnSpawn(PoolEventContext context)
-            {
-            }
-
-            void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
         }
 
         public class Dict<TKey, TValue> : Dictionary<TKey, TValue>, IDisposable, IPoolItem

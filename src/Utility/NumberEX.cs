@@ -2,7 +2,7 @@ using System;
 
 namespace Utility
 {
-    public static class NumberEX
+    public static partial class NumberEX
     {
         /// <summary>
         /// A null bound leaves that side open.

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.InspectorNameAttribute (Unity engine host): the name the inspector shows for a field or enum value.
+// Stand-in for UnityEngine.InspectorNameAttribute (Unity engine host): the name an enum value shows
+// in the inspector.
 using System;
 
 namespace UnityEngine
