@@ -15,6 +15,7 @@ namespace Host
         {
             UnityEngine.Resources.Folder = Path.Combine(AppContext.BaseDirectory, "Resources");
             UtilityInitializer.Init();
+            Utility.GameSystem.LocalizationSystem.LocalizationCenter.LoadSettings();
 
             var hero = SimplePools.Spawn<Unit>();
             var sword = SimplePools.Spawn<Item>();
@@ -27,6 +28,8 @@ namespace Host
             Console.WriteLine($"Hero Hp: {hero.LocalQuery(Unit.P.Hp).Execute()}");
             Console.WriteLine($"Heal for 15: {hero.LocalAction(Unit.A.Heal).SetParams(15).Execute()}");
             Console.WriteLine($"Hero Hp: {hero.LocalQuery(Unit.P.Hp).Execute()}");
+
+            Scene.Run();
         }
     }
 }
