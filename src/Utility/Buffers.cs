@@ -37,16 +37,6 @@ namespace Utility
             void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
         }
 
-        public static Dict<TKey, TValue> SpawnDict<TKey, TValue>()
-        {
-            return SimplePools.Spawn<Dict<TKey, TValue>>();
-        }
-
-        public static Queue<T> SpawnQueue<T>()
-        {
-            return SimplePools.Spawn<Queue<T>>();
-        }
-
         public class Set<T> : HashSet<T>, IDisposable, IPoolItem
         {
             public void Dispose() => SimplePools.Despawn(this);
@@ -56,6 +46,16 @@ namespace Utility
             }
 
             void IPoolItem.OnDespawn(PoolEventContext context) => Clear();
+        }
+
+        public static Dict<TKey, TValue> SpawnDict<TKey, TValue>()
+        {
+            return SimplePools.Spawn<Dict<TKey, TValue>>();
+        }
+
+        public static Queue<T> SpawnQueue<T>()
+        {
+            return SimplePools.Spawn<Queue<T>>();
         }
 
         public class Dict<TKey, TValue> : Dictionary<TKey, TValue>, IDisposable, IPoolItem
