@@ -223,13 +223,12 @@ namespace Utility.GameSystem.StatusSystem
                 this.LocalEvent(Events_Status.OnMerge).Execute();
             }
             /// <summary>
-            /// The event runs before the group link is cleared, so handlers can still query
-            /// OwnerId.
+            /// The group link is cleared only when the group despawns the status, so handlers can
+            /// still query OwnerId.
             /// </summary>
             public void OnRemove()
             {
                 this.LocalEvent(Events_Status.OnRemove).Execute();
-                this.Obj.StatusGroup = null;
             }
         }
 

@@ -55,11 +55,11 @@ namespace Utility.GameSystem.StatusSystem
             // The list stays sorted by Setting.Order. Only when the new item's order is lower than
             // the previous last item does a full sort run, so adds in ascending order stay O(1).
             if (statusList.Count > 1 &&
-                statusList[statusList.Count - 2].SettingLogic.Setting.Order > status.SettingLogic.Setting.Order)
+                ((BaseStatusSetting) statusList[statusList.Count - 2].SettingLogic.Setting).Order > ((BaseStatusSetting) status.SettingLogic.Setting).Order)
             {
                 // List.Sort is not stable, so statuses with equal Order may change relative
                 // position whenever this sort runs.
-                statusList.Sort((a, b) => a.SettingLogic.Setting.Order.CompareTo(b.SettingLogic.Setting.Order));
+                statusList.Sort((a, b) => ((BaseStatusSetting) a.SettingLogic.Setting).Order.CompareTo(((BaseStatusSetting) b.SettingLogic.Setting).Order));
             }
 
             OnAddStatus(status);
@@ -149,7 +149,7 @@ namespace Utility.GameSystem.StatusSystem
             // AdvanceMerge first looks for a status with the same key and the same source. Only if
             // none exists does it fall back to any status with the same key, and only if neither
             // exists is the new status added on its own.
-            if (newStatus.SettingLogic.Setting.StatusMergeType == BaseStatusSetting.StatusMergeTypes.AdvanceMerge)
+            if (((BaseStatusSetting) newStatus.SettingLogic.Setting).StatusMergeType == BaseStatusSetting.StatusMergeTypes.AdvanceMerge)
             {
                 var sameKeySourceIdGroup = statuses.GroupByKeySourceId[(key, sourceId)];
                 if (sameKeySourceIdGroup.Count != 0)
@@ -481,7 +481,7 @@ namespace Utility.GameSystem.StatusSystem
                             // SetMaster links the nested action to the current operation.
                             // Parameters 1..7 are forwarded, with this entity's Id inserted as the
                             // source.
-                            LocalAction(object0, StatusGroup_AddStatus_Standard)
+                            object0.LocalAction(StatusGroup_AddStatus_Standard)
                                 .SetMaster(context.Operation)
                                 .SetParams(parameters[1], Obj.Id, parameters[2], parameters[3], parameters[4],
                                     parameters[5], parameters[6], parameters[7])
@@ -539,11 +539,9 @@ namespace Utility.GameSystem.StatusSystem
                         // throws an exception rather than being ignored.
                         if (status != null && StatusType.IsInstanceOfType(status))
                         {
-                            // Arguments are passed positionally, so Value_0 lands in the layer
-                            // slot and Value_1..Value_3 shift into value_0..value_2; value_3 falls
-                            // back to 0.
-                            Add(status.SettingLogic.Key, newSourceId, status.LifeTime, status.Value_0, status.Value_1,
-                                status.Value_2, status.Value_3);
+                            // The copy keeps the lifetime, layer and values; only the source is new.
+                            Add(status.SettingLogic.Key, newSourceId, status.LifeTime, status.Layer, status.Value_0,
+                                status.Value_1, status.Value_2, status.Value_3);
                         }
                         else
                         {
@@ -729,7 +727,7 @@ namespace Utility.GameSystem.StatusSystem
         {
             #region Status
 
-            [Contains("状态所有者", "状态", allowMultiple: true)]
+            [Contains("状态所有者", "状态", null, isGroup: true)]
             public const string Status = nameof(Status);
 
             #endregion
@@ -750,7 +748,7 @@ namespace Utility.GameSystem.StatusSystem
             public Statuses()
             {
                 GroupByKey = GroupBy(s => s.SettingLogic.Key);
-                GroupByStatusType = GroupBy(s => s.SettingLogic.Setting.StatusType);
+                GroupByStatusType = GroupBy(s => ((BaseStatusSetting) s.SettingLogic.Setting).StatusType);
                 GroupBySourceId = GroupByData(s => s.SourceId);
                 // This composite key lets AdvanceMerge find a same-key, same-source status in one
                 // lookup.

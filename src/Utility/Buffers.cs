@@ -17,7 +17,7 @@ namespace Utility
         public static List<T> SpawnList<T>(IEnumerable<T> items)
         {
             var list = SpawnList<T>();
-            list.AddRange(items);
+            if (items != null) list.AddRange(items);
             return list;
         }
 

@@ -201,5 +201,16 @@ namespace Utility.DataStruct
                 default: return number.ToString(CultureInfo.InvariantCulture);
             }
         }
+
+        /// <summary>
+        /// How a setting makes a number whole: not at all, to the nearest, down or up.
+        /// </summary>
+        public enum RoundingType
+        {
+            NotRounding,
+            Round,
+            Floor,
+            Ceil,
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace Utility.GeneralObject
     /// A pooled object made of components. Each spawn gives it a new Id under which Get finds it
     /// until it is despawned. Its [Component] properties are added as components on the first
     /// spawn, after BeforeInitInternalComponents; the components are kept across spawns and reset
-    /// on despawn.
+    /// on despawn, as are its [Reset] properties.
     /// </summary>
     public abstract class GeneralObject : PoolItem
     {
@@ -59,6 +59,7 @@ namespace Utility.GeneralObject
             base.OnDespawn(context);
             m_objects.Remove(Id);
             foreach (var component in m_components.OfType<BaseComponent>()) component.Reset();
+            ResetUtility.Reset(this);
             OnReset();
         }
 
