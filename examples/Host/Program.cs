@@ -30,6 +30,7 @@ namespace Host
             Console.WriteLine($"Hero Hp: {hero.LocalQuery(Unit.P.Hp).Execute()}");
 
             Scene.Run();
+            Stage.Run();
         }
     }
 }
