@@ -98,23 +98,19 @@ namespace Utility.GameSystem.LogicFramework
         }
 
         /// <summary>
-        /// Answers only a query whose key matches a stored property, offering every stored
-        /// component of it. The result is true if any add succeeded.
+        /// Offers every stored component of the queried property. The result is always true: the
+        /// entity caches the components that answer a key, and the table may gain entries later.
         /// </summary>
         bool ILogicComponent.OnQuery(OnQueryContext context)
         {
             if (m_dict.TryGetValue(context.Key, out var dict))
             {
-                bool added = false;
                 foreach (var kv in dict)
                 {
-                    // The bitwise OR keeps the loop going after the first success, so every
-                    // component is still offered.
-                    added |= context.TryAdd(kv.Key, kv.Value);
+                    context.TryAdd(kv.Key, kv.Value);
                 }
-                return added;
             }
-            return false;
+            return true;
         }
 
         bool ILogicComponent.OnEvent(OnEventContext context)

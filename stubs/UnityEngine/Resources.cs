@@ -24,6 +24,9 @@ namespace UnityEngine
         private static readonly JsonSerializer m_serializer = JsonSerializer.Create(new JsonSerializerSettings
         {
             TypeNameHandling = TypeNameHandling.Auto,
+            // Unity overwrites a field with what the asset holds; it never adds to what a
+            // constructor put there.
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
             ContractResolver = new UnityContractResolver(),
         });
 

@@ -18,7 +18,7 @@ namespace Utility.GameSystem.LogicFramework.ExpressionTree
             bool IValidatable.IsValid()
             {
                 // Valid only when the action key names an action known to LogicSettingCenter.
-                return targetSetting.IsValid() && paramDataSetting.IsValid() && actionKey.NotNullOrWhiteSpace() && LogicSettingCenter.GetAction(actionKey, false) != null;
+                return targetSetting.Validate() && paramDataSetting.Validate() && actionKey.NotNullOrWhiteSpace() && LogicSettingCenter.GetAction(actionKey, false) != null;
             }
 
             public string actionKey;
@@ -84,7 +84,7 @@ namespace Utility.GameSystem.LogicFramework.ExpressionTree
                 }
                 else
                 {
-                    var entityId = targetSetting.GetTargetEntityId(effectorContext.EntityId, dataTable);
+                    var entityId = targetSetting.GetTargetEntityId(effectorContext.EntityId, dataTable, null);
                     var target = LogicCenter.GetEntity(entityId, false);
                     // Actions are only queued on the event context, not run here.
                     onEventContext.AddAction(LogicCenter.Action(target, setting.actionKey).SetParams(dataList));

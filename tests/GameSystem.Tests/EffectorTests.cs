@@ -1,0 +1,283 @@
+using System;
+using System.IO;
+using Newtonsoft.Json;
+using UnityEngine;
+using Utility;
+using Utility.DataStruct;
+using Utility.ExpressionTree;
+using Utility.GameSystem.LogicFramework;
+using Utility.GameSystem.LogicFramework.Definition;
+using Utility.GameSystem.LogicFramework.Effector;
+using Utility.GameSystem.LogicFramework.ExpressionTree;
+using Utility.GeneralObject;
+using Utility.MathParser;
+using Utility.PoolSystem;
+using Utility.SettingSystem;
+using Xunit;
+
+namespace GameSystem.Tests
+{
+    // A unit that holds a buff setting (stats and effector) and a runtime property table.
+    [LogicDefinition("EUnit", "效果单位")]
+    public class EUnit : LogicGeneralObject<EUnit>
+    {
+        [Component] public C_LogicSettingLogic<EBuffSetting> Buff { get; } = new C_LogicSettingLogic<EBuffSetting>();
+        [Component] public ETable Table { get; } = new ETable();
+        public double Healed;
+
+        [PropertyEnum]
+        public static class P
+        {
+            [Number("攻击"), Param_Number(0, "倍数")] public const string Atk = "Atk";
+            [NumberStandard("生命", true, 50)] public const string Hp = "Hp";
+            [Bool("存活", true)] public const string Alive = "Alive";
+            [Enum("阵营", typeof(TSide), TSide.Blue)] public const string Side = "Side";
+        }
+
+        [RelationEnum]
+        public static class R
+        {
+            [Standard("伙伴的", "伙伴", "EPet")] public const string Partner = "Partner";
+            [Standard("盟友的", "盟友", "EPet", true)] public const string Allies = "Allies";
+        }
+
+        [EventEnum]
+        public static class E
+        {
+            [Event("受击"), Param_Number(0, "伤害")] public const string OnHit = "OnHit";
+        }
+
+        [ActionEnum]
+        public static class A
+        {
+            [Action("治疗"), Param_Number(0, "量")] public const string Heal = "Heal";
+        }
+
+        protected override bool OnAction(OnActionContext context)
+        {
+            if (context.LocalKey != A.Heal) return false;
+            Healed += context.Parameters[0].AsDouble();
+            return true;
+        }
+    }
+
+    [LogicDefinition("EPet", "宠物")]
+    public class EPet : LogicGeneralObject<EPet>
+    {
+        public double Healed;
+
+        [ActionEnum]
+        public static class A
+        {
+            [Action("治疗"), Param_Number(0, "量")] public const string Heal = "Heal";
+        }
+
+        protected override bool OnAction(OnActionContext context)
+        {
+            Healed += context.Parameters[0].AsDouble();
+            return true;
+        }
+    }
+
+    public class ETable : LogicGeneralObject.LogicBaseComponent
+    {
+        public readonly LogicPropertyDataTable Data = new LogicPropertyDataTable();
+
+        protected override void OnCollectComponents(OnCollectComponentContext context) => context.Add(Data, "Data");
+    }
+
+    public class EBuffObject : SettingScriptableObject<EBuffSetting>
+    {
+        public LogicPropertyDataTableSettingObject stats = new LogicPropertyDataTableSettingObject();
+        public LogicEffectorSettingObject effector = new LogicEffectorSettingObject();
+    }
+
+    public class EBuffSetting : LogicSetting<EBuffObject>
+    {
+        protected override void OnCollectComponents(OnCollectComponentContext context)
+        {
+            context.Add(SettingObject.stats.GetSetting(), "Stats");
+            context.Add(SettingObject.effector.GetSetting(), "Effector");
+        }
+    }
+
+    /// <summary>
+    /// The assets a game ships: the logic center setting and a buff whose OnHit tree heals the
+    /// partner for twice the damage.
+    /// </summary>
+    public class EffectorFixture
+    {
+        private const string Ns = "Utility.GameSystem.LogicFramework.";
+
+        public EffectorFixture()
+        {
+            Resources.Folder = Directory.CreateTempSubdirectory().FullName;
+            Write("LogicCenterSettingObject", """{"$type":"@LogicCenterSettingObject, Utility.GameSystem"}""");
+            Write("Buff", """
+                {"$type":"GameSystem.Tests.EBuffObject, GameSystem.Tests","effector":{"onEventSettings":[{"eventKey":"EUnit::OnHit",
+                 "expressionTree":{"root":{"children":[{"nodeType":"DoAction","param":{"$type":"@ExpressionTree.DoActionNode+Setting, Utility.GameSystem",
+                  "actionKey":"EPet::Heal","targetSetting":{"type":"Relation","relationKey":"EUnit::Partner"},
+                  "paramDataSetting":{"returnSettings":[{"isExpression":true,"expression":{"expressionStr":"p0 * 2"}}]}}}]}}}]}}
+                """);
+            UtilityInitializer.Init();
+        }
+
+        private static void Write(string name, string json) => File.WriteAllText(Path.Combine(Resources.Folder, name + ".json"), json.Replace("@", Ns));
+    }
+
+    [Collection("Global")]
+    public class EffectorTests : IClassFixture<EffectorFixture>
+    {
+        private static EUnit Spawn(EBuffObject buff = null)
+        {
+            var unit = SimplePools.Spawn<EUnit>();
+            if (buff != null) unit.Buff.SetSetting(buff.GetSetting());
+            return unit;
+        }
+
+        // Adds a node of type TNode under parent and gives its parameter object.
+        private static TParam Add<TNode, TParam>(ExpTreeNodeSettingObject parent, out ExpTreeNodeSettingObject node) where TNode : ExpTreeNode
+        {
+            node = parent.AddNewChild().SetNodeType<TNode>();
+            return (TParam)node.param;
+        }
+
+        private static void Exp(ReturnDataSetting setting, string expression)
+        {
+            setting.isExpression = true;
+            setting.expression.ExpressionStr = expression;
+        }
+
+        private static void Heal(ExpTreeNodeSettingObject parent, SelectTargetSetting.Types target, string amount, string idVar = null)
+        {
+            var heal = Add<DoActionNode, DoActionNode.Setting>(parent, out _);
+            heal.actionKey = idVar == null ? "EUnit::Heal" : "EPet::Heal";
+            heal.targetSetting.type = target;
+            heal.targetSetting.idVarName = idVar;
+            heal.targetSetting.entityCategoryKey = "EPet";
+            heal.paramDataSetting.returnSettings.Add(new ReturnDataSetting());
+            Exp(heal.paramDataSetting.returnSettings[0], amount);
+        }
+
+        private static QueryPropertySetting Query(QueryPropertySetting setting, string property)
+        {
+            setting.propertyComponent = new LogicPropertyComponent(property);
+            return setting;
+        }
+
+        [Fact]
+        public void OnEventTree_FromAsset_DoesActionOnSelectedTargetWithEvaluatedParams()
+        {
+            var hero = Spawn();
+            var partner = SimplePools.Spawn<EPet>();
+            hero.Buff.SetSetting("Buff");
+            LogicUtility.Connect(hero.Id, partner.Id, EUnit.R.Partner);
+
+            hero.LocalEvent(EUnit.E.OnHit).SetParams(5).Execute();
+            Assert.Equal(10, partner.Healed);
+            Assert.Equal(0, hero.Healed);
+        }
+
+        [Fact]
+        public void OnQueryTree_QueryReturnAddsExpressionToComponent()
+        {
+            var buff = ScriptableObject.CreateInstance<EBuffObject>();
+            var onQuery = new OnQuerySetting { propertyComponent = new LogicPropertyComponent("EUnit::Atk", "Base") };
+            Exp(((QueryReturnNode.Setting)onQuery.expressionTree.Root.children[0].param).returnData, "p0 * 3 + 1");
+            buff.effector.onQuerySettings.Add(onQuery);
+            var unit = Spawn(buff);
+
+            Assert.Equal(7, unit.LocalQuery(EUnit.P.Atk).SetParams(2).ExecuteAsDouble());
+            Assert.Equal(0, Spawn().LocalQuery(EUnit.P.Atk).SetParams(2).ExecuteAsDouble());
+        }
+
+        [Fact]
+        public void ControlNodes_SetVarsGuardLoopSwitchAndPrint()
+        {
+            var onEvent = new OnEventSetting { eventKey = "EUnit::OnHit" };
+            var root = onEvent.expressionTree.Root;
+            root.children.Clear();
+            var dmg = Add<SetVar_ExpNode, SetVar_ExpNode.Setting>(root, out _);
+            dmg.varName = "dmg";
+            Exp(dmg.returnSetting, "p0 * 2");
+            var hp = Add<SetVar_QueryNode, SetVar_QueryNode.Setting>(root, out _);
+            hp.varName = "hp";
+            Query(hp.querySetting, "EUnit::Hp");
+            Add<Bool_ExpNode, Bool_ExpNode.Setting>(root, out _).expression.ExpressionStr = "hp - dmg > 30";
+            Query(Add<Bool_QueryNode, Bool_QueryNode.Setting>(root, out _).querySetting, "EUnit::Alive");
+            // Each ally is healed for dmg.
+            var loop = Add<LoopIdGroupNode, LoopIdGroupNode.Setting>(root, out var loopNode);
+            loop.targetSetting.type = SelectTargetSetting.Types.Relation;
+            loop.targetSetting.relationKey = "EUnit::Allies";
+            Heal(loopNode, SelectTargetSetting.Types.EntityId, "dmg", LoopIdGroupNode.IdVarName);
+            // Side is Blue: its case heals self for 1, and the default case after it does not run.
+            Query(Add<SwitchEnum_QueryNode, SwitchEnum_QueryNode.Setting>(root, out var switchNode).querySetting, "EUnit::Side");
+            Add<SwitchEnumCase_QueryNode, SwitchEnumCase_QueryNode.Setting>(switchNode, out var blue).enumCode = (int)TSide.Blue;
+            Heal(blue, SelectTargetSetting.Types.Self, "1");
+            Add<SwitchEnumCase_QueryNode, SwitchEnumCase_QueryNode.Setting>(switchNode, out var other).type = SwitchEnumCase_QueryNode.Type.DefaultCase;
+            Heal(other, SelectTargetSetting.Types.Self, "100");
+            Exp(Add<Print_ExpNode, Print_ExpNode.Setting>(root, out _).returnSetting, "hp + dmg");
+            // A false guard stops the nodes after it.
+            Add<Bool_ExpNode, Bool_ExpNode.Setting>(root, out _).expression.ExpressionStr = "dmg > 100";
+            Heal(root, SelectTargetSetting.Types.Self, "1000");
+            var buff = ScriptableObject.CreateInstance<EBuffObject>();
+            buff.effector.onEventSettings.Add(onEvent);
+            Assert.True(buff.effector.IsValid());
+
+            var hero = Spawn(buff);
+            var allies = new[] { SimplePools.Spawn<EPet>(), SimplePools.Spawn<EPet>() };
+            foreach (var ally in allies) LogicUtility.Connect(hero.Id, ally.Id, EUnit.R.Allies);
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                hero.LocalEvent(EUnit.E.OnHit).SetParams(5).Execute();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.Equal(new[] { 10.0, 10.0 }, Array.ConvertAll(allies, a => a.Healed));
+            Assert.Equal(1, hero.Healed);
+            Assert.Equal("60", output.ToString().Trim());
+        }
+
+        [Fact]
+        public void PropertyDataTableSetting_SetMergeCloneAnswerHoldersQueries()
+        {
+            var stats = new LogicPropertyDataTableSettingObject();
+            stats.SetBase("EUnit::Hp", 10);
+            stats.Set(("EUnit", "Hp"), "Multiplier", 2);
+            var more = new LogicPropertyDataTableSettingObject();
+            more.SetBase(("EUnit", "Hp"), 5);
+            stats.Merge(more);
+            var buff = ScriptableObject.CreateInstance<EBuffObject>();
+            buff.stats = (LogicPropertyDataTableSettingObject)((ICloneable)stats).Clone();
+
+            // Base 50 + 10 + 5, times 2.
+            Assert.Equal(130, Spawn(buff).LocalQuery(EUnit.P.Hp).ExecuteAsDouble());
+        }
+
+        [Fact]
+        public void PropertyDataTable_SetCombineRemoveAnswerQueriesAndRoundTripJson()
+        {
+            var unit = Spawn();
+            var table = unit.Table.Data;
+            double Hp() => unit.LocalQuery(EUnit.P.Hp).ExecuteAsDouble();
+            Assert.Equal(50, Hp());
+            table.Set("EUnit::Hp", "Base", 10);
+            Assert.Equal(60, Hp());
+            table.Combine("EUnit::Hp", "Base", 5);
+            table.Set(new LogicPropertyComponent("EUnit::Hp", "Multiplier"), 2);
+            Assert.Equal(130, Hp());
+            table.Remove("EUnit::Hp", "Multiplier");
+            Assert.Equal(65, Hp());
+
+            var json = JsonConvert.SerializeObject(table);
+            Assert.StartsWith("{\"dataTable\":{\"EUnit::Hp\":{\"Base\":", json);
+            Assert.Equal(15, JsonConvert.DeserializeObject<LogicPropertyDataTable>(json).Get("EUnit::Hp", "Base").AsDouble());
+        }
+    }
+}
