@@ -279,5 +279,64 @@ namespace GameSystem.Tests
             Assert.StartsWith("{\"dataTable\":{\"EUnit::Hp\":{\"Base\":", json);
             Assert.Equal(15, JsonConvert.DeserializeObject<LogicPropertyDataTable>(json).Get("EUnit::Hp", "Base").AsDouble());
         }
+        [Fact]
+        public void MathExpression_PrecedenceComparisonsVariablesAndBadText()
+        {
+            var id = Guid.NewGuid();
+            var table = new DataTable { ["p0"] = 4, ["id0"] = id, ["id"] = id.ToString() };
+            Data Eval(string text) => new MathExpression { ExpressionStr = text }.Evaluate(table);
+            Assert.Equal(-2.5, Eval("1 - 2 * (3 + p0 / 8) / 2").AsDouble());
+            Assert.Equal(-4, Eval("--p0 * -1").AsDouble());
+            Assert.True(Eval("p0 >= 4").AsBool());
+            Assert.False(Eval("p0 * 2 < 8").AsBool());
+            Assert.True(Eval("id0 == id").AsBool());
+            Assert.True(Eval("id0 != p0").AsBool());
+            Assert.Equal(id, Eval("id0").AsGuid());
+            Assert.True(Eval("missing").IsNull);
+            foreach (var bad in new[] { null, " ", "1 +", "(1", "2 3", "p0 $ 1", "1..2" })
+            {
+                Assert.False(new MathExpression { ExpressionStr = bad }.IsValid());
+            }
+        }
+
+        [Fact]
+        public void EffectorSetting_SkipsInvalidTreesAndRejectsRepeatedKeys()
+        {
+            var onEvent = new OnEventSetting { eventKey = "EUnit::OnHit" };
+            Assert.False(onEvent.IsValid());
+            Heal(onEvent.expressionTree.Root, SelectTargetSetting.Types.Self, "1");
+            onEvent.expressionTree.Root.children.RemoveAt(0);
+            Assert.True(onEvent.IsValid());
+            onEvent.expressionTree.Root.AddNewChild().nodeType = "Nope";
+            Assert.False(onEvent.IsValid());
+            var buff = ScriptableObject.CreateInstance<EBuffObject>();
+            buff.effector.onEventSettings.Add(onEvent);
+            var hero = Spawn(buff);
+            hero.LocalEvent(EUnit.E.OnHit).SetParams(1).Execute();
+            Assert.Equal(0, hero.Healed);
+
+            onEvent.expressionTree.Root.children.RemoveAt(1);
+            buff.effector.onEventSettings.Add(onEvent);
+            var e = Assert.Throws<Exception>(() => buff.effector.GetSetting(true));
+            Assert.Equal("repeated event key: EUnit::OnHit", e.Message);
+        }
+
+        [Fact]
+        public void PropertyDataTableSetting_TypeCheckedSetAndMergeOfKnownEntriesOnly()
+        {
+            var stats = new LogicPropertyDataTableSettingObject();
+            var e = Assert.Throws<Exception>(() => stats.SetBase("EUnit::Hp", "ten"));
+            Assert.Equal("DataType mismatched, required [Number] but is [Text]", e.Message);
+            var other = new LogicPropertyDataTableSettingObject();
+            other.dataList.Add(new LogicPropertyDataTableSettingObject.PerProperty("EUnit::Nope"));
+            other.SetBase("EUnit::Hp", 3);
+            other.Set("EUnit::Alive", "Base", Data.Null);
+            stats.Merge(other);
+            stats.Merge(other);
+            Assert.Equal(new[] { "EUnit::Hp" }, stats.dataList.ConvertAll(p => p.property));
+            Assert.Equal(6, stats.GetPropertyComponent("EUnit::Hp", "Base").AsDouble());
+            Assert.False(other.IsValid());
+            Assert.Single(other.GetSetting(true).PropertyDataDict);
+        }
     }
 }
