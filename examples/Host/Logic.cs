@@ -1,5 +1,8 @@
 using Utility.GameSystem.LogicFramework;
 using Utility.GameSystem.LogicFramework.Definition;
+using Utility.GameSystem.LogicFramework.Effector;
+using Utility.GeneralObject;
+using Utility.SettingSystem;
 using Utility.TaskSystem;
 
 namespace Host
@@ -11,6 +14,8 @@ namespace Host
     [LogicDefinition("Unit", "单位")]
     public class Unit : LogicGeneralObject<Unit>
     {
+        [Component] public C_LogicSettingLogic<BuffSetting> Buff { get; } = new C_LogicSettingLogic<BuffSetting>();
+
         [PropertyEnum]
         public static class P
         {
@@ -70,6 +75,25 @@ namespace Host
         {
             if (context.Key == "Unit::Hp") return context.TryAdd_Base(20);
             return base.OnQuery(context);
+        }
+    }
+
+    /// <summary>
+    /// A buff asset: the effector trees that a unit holding it runs.
+    /// </summary>
+    public class BuffObject : SettingScriptableObject<BuffSetting>
+    {
+        public LogicEffectorSettingObject effector = new LogicEffectorSettingObject();
+    }
+
+    /// <summary>
+    /// The buff at run time: it shows its effector to the logic as a component.
+    /// </summary>
+    public class BuffSetting : LogicSetting<BuffObject>
+    {
+        protected override void OnCollectComponents(OnCollectComponentContext context)
+        {
+            context.Add(SettingObject.effector.GetSetting(), "Effector");
         }
     }
 }

@@ -21,6 +21,8 @@ namespace Host
             hero.Name = "Hero";
             sword.Name = "Sword";
             LogicUtility.Connect(hero.Id, sword.Id, Unit.R.Items);
+            // The Regen buff's effector heals the hero for a third of each hit.
+            hero.Buff.SetSetting("Regen");
 
             Console.WriteLine($"Hero Hp: {hero.LocalQuery(Unit.P.Hp).Execute()}");
             Console.WriteLine($"Hit for 30: {hero.LocalEvent(Unit.E.OnHit).SetParams(30).Execute()}");
