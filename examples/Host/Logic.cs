@@ -12,7 +12,7 @@ namespace Host
     /// and a heal takes a moment.
     /// </summary>
     [LogicDefinition("Unit", "单位")]
-    public class Unit : LogicGeneralObject<Unit>
+    public partial class Unit : LogicGeneralObject<Unit>
     {
         [Component] public C_LogicSettingLogic<BuffSetting> Buff { get; } = new C_LogicSettingLogic<BuffSetting>();
 

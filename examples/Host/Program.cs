@@ -31,6 +31,7 @@ namespace Host
             Console.WriteLine($"Heal for 15: {hero.LocalAction(Unit.A.Heal).SetParams(15).Execute()}");
             Console.WriteLine($"Hero Hp: {hero.LocalQuery(Unit.P.Hp).Execute()}");
 
+            StatusScene.Run(hero);
             Scene.Run();
             Stage.Run();
         }
