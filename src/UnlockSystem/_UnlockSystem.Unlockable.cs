@@ -232,8 +232,8 @@ namespace Utility.GameSystem.UnlockSystem
         }
 
         /// <summary>
-        /// A separate backing property from the base Collection, so a collection set through the
-        /// base Init or SetCurrentCollection is not seen by the overrides below.
+        /// A separate backing property from the base Collection; the overrides below fall back to
+        /// the base one, set through the base Init or SetCurrentCollection, when this one is unset.
         /// </summary>
         public new UnlockableCollection<Unlockable<TSetting>> Collection { get; protected set; }
 
@@ -258,8 +258,8 @@ namespace Utility.GameSystem.UnlockSystem
         }
 
         /// <summary>
-        /// Overridden so the callback goes to the typed collection rather than the base one, which
-        /// Spawn leaves unset.
+        /// Overridden so the callback goes to the typed collection, or to the base one when only
+        /// that was set.
         /// </summary>
         public override void ForceUnlock(bool action = true)
         {
@@ -269,7 +269,8 @@ namespace Utility.GameSystem.UnlockSystem
             Unlocked = true;
             if (action)
             {
-                Collection.OnUnlock(this);
+                if (Collection != null) Collection.OnUnlock(this);
+                else base.Collection.OnUnlock(this);
             }
         }
         public override void ForceLock(bool action = true)
@@ -280,13 +281,20 @@ namespace Utility.GameSystem.UnlockSystem
             Unlocked = false;
             if (action)
             {
-                Collection.OnLock(this);
+                if (Collection != null) Collection.OnLock(this);
+                else base.Collection.OnLock(this);
             }
         }
         
         public new void SetCurrentCollection(UnlockableCollection<Unlockable<TSetting>> collection)
         {
             Collection = collection;
+        }
+
+        protected override void OnDespawn(PoolEventContext context)
+        {
+            base.OnDespawn(context);
+            Collection = null;
         }
     }
 }

@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Utility.DataStruct;
+using Utility.GameSystem.UnlockSystem;
+using Utility.PoolSystem;
+using Utility.SettingSystem;
+using Xunit;
+
+namespace GameSystem.Tests
+{
+    // A game's unlock setting: the asset class and its setting.
+    public class TUnlockObject : UnlockableSettingObject<TUnlockSetting>
+    {
+    }
+
+    public class TUnlockSetting : UnlockableSetting<TUnlockObject>
+    {
+    }
+
+    /// <summary>
+    /// A collection that writes its callbacks down, as "+key" and "-key".
+    /// </summary>
+    public class TUnlockCollection : UnlockableCollection<Unlockable<TUnlockSetting>, TUnlockSetting>
+    {
+        public readonly List<string> Log = new List<string>();
+        public override void OnUnlock(Unlockable<TUnlockSetting> unlockable) => Log.Add("+" + unlockable.Key);
+        public override void OnLock(Unlockable<TUnlockSetting> unlockable) => Log.Add("-" + unlockable.Key);
+    }
+
+    public class TBaseUnlockCollection : UnlockableCollection<Unlockable>
+    {
+        public readonly List<string> Log = new List<string>();
+        public override void OnUnlock(Unlockable unlockable) => Log.Add("+" + unlockable.Key);
+    }
+
+    [Collection("Global")]
+    public class UnlockTests
+    {
+        /// <summary>
+        /// Writes one unlock asset a setting into a new resources folder: Door is Manual, Gate
+        /// unlocks when Gold reaches 10, Free is AlwaysUnlock and Never AlwaysLock.
+        /// </summary>
+        internal static void WriteUnlockAssets(string objectType)
+        {
+            Write("Door", objectType, "\"unlockType\":0");
+            Write("Gate", objectType, "\"unlockType\":1,\"unlockDataKey\":\"Gold\",\"comparisonSetting\":{\"compareTo\":{\"type\":1,\"number\":10}}");
+            Write("Free", objectType, "\"unlockType\":2");
+            Write("Never", objectType, "\"unlockType\":3");
+        }
+
+        private static void Write(string name, string objectType, string fields) =>
+            File.WriteAllText(Path.Combine(Resources.Folder, name + ".json"), $"{{\"$type\":\"{objectType}, GameSystem.Tests\",{fields}}}");
+
+        [Fact]
+        public void UnlockableCollection_UnlocksByTypeKeyAndDataTable()
+        {
+            Resources.Folder = Directory.CreateTempSubdirectory().FullName;
+            WriteUnlockAssets("GameSystem.Tests.TUnlockObject");
+            SettingCenter.LoadSettings();
+            var collection = new TUnlockCollection();
+            foreach (var setting in SettingCenter.GetSettings<TUnlockSetting>())
+                collection.Add(Unlockable<TUnlockSetting>.Spawn(setting, collection));
+
+            Assert.False(collection.TryUnlock("Gate", 5));
+            Assert.True(collection.TryUnlock("Gate", 12));
+            Assert.False(collection.TryLock("Gate"));
+            Assert.False(collection.TryUnlock("Never", 1));
+            Assert.True(collection.TryUnlock("Door", default));
+            Assert.True(collection.TryLock("Door"));
+            Assert.True(collection.TryUnlock("Free", default));
+            Assert.False(collection.TryLock("Free"));
+            Assert.True(collection.ForceUnlock("Never"));
+            Assert.True(collection.ForceLock("Never"));
+            Assert.False(collection.ForceUnlock("Nope"));
+            Assert.Equal(new[] { "+Gate", "+Door", "-Door", "+Free", "+Never", "-Never" }, collection.Log);
+
+            // The bulk unlock walks the locked ones, Gate locked again among them.
+            collection.ForceLock("Gate", false);
+            collection.TryUnlock(new DataTable { ["Gold"] = 9 });
+            Assert.False(collection.IsUnlocked("Gate"));
+            collection.TryUnlock(new DataTable { ["Gold"] = 10 });
+            Assert.True(collection.IsUnlocked("Gate"));
+            Assert.Equal(10, collection.GetUnlockable("Gate").CurrentValue.AsDouble());
+            Assert.False(collection.IsUnlocked("Door"));
+
+            // Set up through the base Init, the callback reaches the base collection.
+            var baseCollection = new TBaseUnlockCollection();
+            var door = SimplePools.Spawn<Unlockable<TUnlockSetting>>();
+            door.Init(SettingCenter.GetSetting<TUnlockSetting>("Door"), baseCollection);
+            door.ForceUnlock();
+            Assert.Equal(new[] { "+Door" }, baseCollection.Log);
+        }
+    }
+}
