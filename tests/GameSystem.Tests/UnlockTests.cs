@@ -2,8 +2,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Newtonsoft.Json;
+using Utility;
 using Utility.DataStruct;
+using Utility.GameSystem.LogicFramework.Definition;
+using Utility.GameSystem.SaveSystem;
 using Utility.GameSystem.UnlockSystem;
+using Utility.GameSystem.UnlockSystem.Logic;
 using Utility.PoolSystem;
 using Utility.SettingSystem;
 using Xunit;
@@ -33,6 +38,35 @@ namespace GameSystem.Tests
     {
         public readonly List<string> Log = new List<string>();
         public override void OnUnlock(Unlockable unlockable) => Log.Add("+" + unlockable.Key);
+    }
+
+    public class TLogicUnlockObject : LogicUnlockableSettingObject<TLogicUnlockSetting>
+    {
+    }
+
+    public class TLogicUnlockSetting : LogicUnlockableLogicSetting<TLogicUnlockObject>
+    {
+    }
+
+    // A game's unlock entity, saved by its own save data.
+    [LogicDefinition("TUnlocks", "解锁")]
+    public class TUnlocks : LogicUnlockableCollection<TLogicUnlockSetting, TUnlocksData>
+    {
+        public readonly List<string> Log = new List<string>();
+        public override void OnUnlock(string key) => Log.Add("+" + key);
+        public override void OnLock(string key) => Log.Add("-" + key);
+    }
+
+    public class TUnlocksData : BaseSaveData<TUnlocks>
+    {
+        public List<TUnlocks.UnlockableData> unlockables = new List<TUnlocks.UnlockableData>();
+
+        protected override void OnSaveData(SaveContext context) =>
+            unlockables.AddRange(Obj.UnlockableDataCollection.Select(u => new TUnlocks.UnlockableData(u)));
+
+        protected override void OnLoadObj(LoadContext context) => unlockables.ForEach(Obj.ProcessUnlockable);
+
+        public override bool IsValid() => true;
     }
 
     [Collection("Global")]
@@ -91,6 +125,33 @@ namespace GameSystem.Tests
             door.Init(SettingCenter.GetSetting<TUnlockSetting>("Door"), baseCollection);
             door.ForceUnlock();
             Assert.Equal(new[] { "+Door" }, baseCollection.Log);
+        }
+
+        [Fact]
+        public void LogicUnlockableCollection_UnlocksQueriesSavesAndRestores()
+        {
+            Resources.Folder = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(Resources.Folder, "LogicCenterSettingObject.json"),
+                "{\"$type\":\"Utility.GameSystem.LogicFramework.LogicCenterSettingObject, Utility.GameSystem\"}");
+            WriteUnlockAssets("GameSystem.Tests.TLogicUnlockObject");
+            UtilityInitializer.Init();
+
+            var unlocks = SimplePools.Spawn<TUnlocks>();
+            Assert.Equal(4, unlocks.LocalQuery("UnlockableCount").ExecuteAsDouble());
+            Assert.False(unlocks.Unlock("Gate", 5));
+            Assert.True(unlocks.Unlock("Gate", 12));
+            Assert.True(unlocks.Unlock("Door"));
+            Assert.True(unlocks.Lock("Door"));
+            Assert.False(unlocks.Lock("Nope"));
+            Assert.Equal(new[] { "+Gate", "+Door", "-Door" }, unlocks.Log);
+
+            var json = JsonConvert.SerializeObject(SaveContext.SaveToData(unlocks));
+            var restored = SimplePools.Spawn<TUnlocks>();
+            LoadContext.LoadFromData(restored, json);
+            Assert.True(restored.TryGetUnlockable("Gate", out var gate) && gate.Unlocked);
+            Assert.Equal(12, gate.CurrentValue.AsDouble());
+            Assert.False(restored.UnlockableDataCollection.IsUnlocked("Door"));
+            Assert.Empty(restored.Log);
         }
     }
 }

@@ -5,6 +5,7 @@ using Utility.GameSystem.LogicFramework.Definition;
 using Utility.GameSystem.LogicFramework.Effector;
 using Utility.GameSystem.SaveSystem;
 using Utility.GeneralObject;
+using Utility.PoolSystem;
 using Utility.SettingSystem;
 
 namespace Utility.GameSystem.UnlockSystem.Logic
@@ -42,6 +43,16 @@ namespace Utility.GameSystem.UnlockSystem.Logic
 
         public Type SaveDataType => typeof(TSaveData);
 
+
+        /// <summary>
+        /// Each spawn fills the collection anew, as nothing else calls Init.
+        /// </summary>
+        protected override void OnSpawn(PoolEventContext context)
+        {
+            base.OnSpawn(context);
+            UnlockableDataCollection.Clear();
+            Init();
+        }
 
         /// <summary>
         /// Adds one unlockable for every TSetting known to SettingCenter; calling it twice adds
