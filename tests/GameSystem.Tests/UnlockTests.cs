@@ -55,6 +55,12 @@ namespace GameSystem.Tests
         public readonly List<string> Log = new List<string>();
         public override void OnUnlock(string key) => Log.Add("+" + key);
         public override void OnLock(string key) => Log.Add("-" + key);
+
+        [PropertyEnum]
+        public static class P
+        {
+            [Number("奖励")] public const string Bonus = "Bonus";
+        }
     }
 
     public class TUnlocksData : BaseSaveData<TUnlocks>
@@ -74,12 +80,13 @@ namespace GameSystem.Tests
     {
         /// <summary>
         /// Writes one unlock asset a setting into a new resources folder: Door is Manual, Gate
-        /// unlocks when Gold reaches 10, Free is AlwaysUnlock and Never AlwaysLock.
+        /// unlocks when Gold reaches 10 (and holds gateFields), Free is AlwaysUnlock and Never
+        /// AlwaysLock.
         /// </summary>
-        internal static void WriteUnlockAssets(string objectType)
+        internal static void WriteUnlockAssets(string objectType, string gateFields = "")
         {
             Write("Door", objectType, "\"unlockType\":0");
-            Write("Gate", objectType, "\"unlockType\":1,\"unlockDataKey\":\"Gold\",\"comparisonSetting\":{\"compareTo\":{\"type\":1,\"number\":10}}");
+            Write("Gate", objectType, "\"unlockType\":1,\"unlockDataKey\":\"Gold\",\"comparisonSetting\":{\"compareTo\":{\"type\":1,\"number\":10}}" + gateFields);
             Write("Free", objectType, "\"unlockType\":2");
             Write("Never", objectType, "\"unlockType\":3");
         }
@@ -128,16 +135,23 @@ namespace GameSystem.Tests
         }
 
         [Fact]
-        public void LogicUnlockableCollection_UnlocksQueriesSavesAndRestores()
+        public void LogicUnlockableCollection_FilledOnSpawn_UnlocksQueriesSavesRestoresAndRunsEffector()
         {
             Resources.Folder = Directory.CreateTempSubdirectory().FullName;
             File.WriteAllText(Path.Combine(Resources.Folder, "LogicCenterSettingObject.json"),
                 "{\"$type\":\"Utility.GameSystem.LogicFramework.LogicCenterSettingObject, Utility.GameSystem\"}");
-            WriteUnlockAssets("GameSystem.Tests.TLogicUnlockObject");
+            // Gate's effector adds 3 to the entity's Bonus.
+            WriteUnlockAssets("GameSystem.Tests.TLogicUnlockObject", """
+                ,"effector":{"onQuerySettings":[{"propertyComponent":{"propertyKey":"TUnlocks::Bonus","componentKey":"Base"},
+                 "expressionTree":{"root":{"children":[{"nodeType":"QueryReturn","param":{
+                  "$type":"Utility.GameSystem.LogicFramework.ExpressionTree.QueryReturnNode+Setting, Utility.GameSystem",
+                  "returnData":{"data":{"type":1,"number":3}}}}]}}}]}
+                """);
             UtilityInitializer.Init();
 
             var unlocks = SimplePools.Spawn<TUnlocks>();
             Assert.Equal(4, unlocks.LocalQuery("UnlockableCount").ExecuteAsDouble());
+            Assert.Equal(3, unlocks.LocalQuery(TUnlocks.P.Bonus).ExecuteAsDouble());
             Assert.False(unlocks.Unlock("Gate", 5));
             Assert.True(unlocks.Unlock("Gate", 12));
             Assert.True(unlocks.Unlock("Door"));
@@ -152,6 +166,18 @@ namespace GameSystem.Tests
             Assert.Equal(12, gate.CurrentValue.AsDouble());
             Assert.False(restored.UnlockableDataCollection.IsUnlocked("Door"));
             Assert.Empty(restored.Log);
+        }
+
+        [Fact]
+        public void DataComparison_ComparesNumbersByValueAndOtherDataByText()
+        {
+            bool Compare(DataComparisonSetting.Comparisons comparison, Data value, Data compareTo) =>
+                new DataComparisonSetting { comparison = comparison, compareTo = compareTo }.Compare(value);
+            Assert.False(Compare(DataComparisonSetting.Comparisons.Greater, 10, 10));
+            Assert.True(Compare(DataComparisonSetting.Comparisons.LessOrEqual, 10, 10));
+            Assert.False(Compare(DataComparisonSetting.Comparisons.Less, 10, 10));
+            Assert.True(Compare(DataComparisonSetting.Comparisons.Equal, "Gold", "Gold"));
+            Assert.True(Compare(DataComparisonSetting.Comparisons.NotEqual, true, false));
         }
     }
 }
