@@ -31,6 +31,7 @@ namespace Host
 
             Scene.Run();
             Stage.Run();
+            Unlocks.Run();
         }
     }
 }
