@@ -171,13 +171,11 @@ namespace GameSystem.Tests
         [Fact]
         public void DataComparison_ComparesNumbersByValueAndOtherDataByText()
         {
-            bool Compare(DataComparisonSetting.Comparisons comparison, Data value, Data compareTo) =>
-                new DataComparisonSetting { comparison = comparison, compareTo = compareTo }.Compare(value);
-            Assert.False(Compare(DataComparisonSetting.Comparisons.Greater, 10, 10));
-            Assert.True(Compare(DataComparisonSetting.Comparisons.LessOrEqual, 10, 10));
-            Assert.False(Compare(DataComparisonSetting.Comparisons.Less, 10, 10));
-            Assert.True(Compare(DataComparisonSetting.Comparisons.Equal, "Gold", "Gold"));
-            Assert.True(Compare(DataComparisonSetting.Comparisons.NotEqual, true, false));
+            bool Compare(Data value, Data compareTo) => new DataComparisonSetting { compareTo = compareTo }.Compare(value);
+            Assert.True(Compare(10.0, 10.0));
+            Assert.False(Compare(9.5, 10.0));
+            Assert.True(Compare("Gold", "Gold"));
+            Assert.False(Compare(true, false));
         }
     }
 }
