@@ -34,6 +34,7 @@ namespace Host
             StatusScene.Run(hero);
             Scene.Run();
             Stage.Run();
+            Unlocks.Run();
         }
     }
 }
