@@ -163,9 +163,11 @@ namespace GameSystem.Tests
             foe.LocalAction("StatusGroup_DuplicateStatus").SetParams(poison, A).Execute();
             var copy = foe.Statuses.Add("Mark", A);
             Assert.Equal(2, foe.LocalQuery("StatusGroup_Count_Setting").SetParams("Poison").ExecuteAsDouble());
+            ids.Clear();
             foe.LocalQuery("StatusGroup_IdGroup_Setting").SetParams("Poison").Execute().AsGuidArray(ids);
-            var duplicate = LogicCenter.GetEntity<SStatus>(ids[2]);
-            Assert.Equal((A, 4.0, 2.0, 1.0, 4.0), (duplicate.SourceId.Value, duplicate.LifeTime, duplicate.Layer, duplicate.Value_0, duplicate.Value_3));
+            var duplicate = LogicCenter.GetEntity<SStatus>(ids[1]);
+            Assert.Equal((A, 4.0, 2.0, 1.0, 4.0),
+                (duplicate.SourceId.Value, duplicate.LifeTime, duplicate.Layer, duplicate.Value_0, duplicate.Value_3));
 
             Assert.Equal(2, duplicate.LocalQuery("Layer").ExecuteAsDouble());
             Assert.True(duplicate.LocalQuery("IsNegative").ExecuteAsBool());
