@@ -161,7 +161,7 @@ namespace GameSystem.Tests
             Assert.Equal(hero.Id, LogicCenter.GetEntity<SStatus>(poison).SourceId.Value);
 
             foe.LocalAction("StatusGroup_DuplicateStatus").SetParams(poison, A).Execute();
-            var copy = foe.Statuses.Add("Mark", A);
+            var mark = foe.Statuses.Add("Mark", A);
             Assert.Equal(2, foe.LocalQuery("StatusGroup_Count_Setting").SetParams("Poison").ExecuteAsDouble());
             ids.Clear();
             foe.LocalQuery("StatusGroup_IdGroup_Setting").SetParams("Poison").Execute().AsGuidArray(ids);
@@ -175,7 +175,7 @@ namespace GameSystem.Tests
             duplicate.LocalAction("AddLayer").SetParams(3).Execute();
             Assert.Equal(5, duplicate.Layer);
             duplicate.LocalAction("RemoveSelf").Execute();
-            foe.LocalAction("StatusGroup_RemoveStatus_ById").SetParams(copy.Id).Execute();
+            foe.LocalAction("StatusGroup_RemoveStatus_ById").SetParams(mark.Id).Execute();
             Assert.Equal(1, foe.Statuses.Count);
             foe.LocalAction("StatusGroup_RemoveStatus_BySourceId").SetParams(hero.Id).Execute();
             hero.LocalAction("StatusGroup_RemoveStatus").SetParams("Shield").Execute();
