@@ -126,6 +126,7 @@ namespace Utility.GameSystem.PerformerSystem
         void IPoolItem.OnSpawn(PoolEventContext context)
         {
             OnSpawn(context);
+            objDict[Id] = this;
         }
 
         /// <summary>
@@ -134,6 +135,7 @@ namespace Utility.GameSystem.PerformerSystem
         /// </summary>
         void IPoolItem.OnDespawn(PoolEventContext context)
         {
+            objDict.Remove(Id);
             OnDespawn(context);
 
             PerformRef = default;

@@ -83,7 +83,12 @@ namespace Utility.GameSystem.PerformerSystem
             }
         }
 
-        void IPerformerInternal.OnTimePoint(Perform perform, string timePoint) => OnTimePoint(perform, timePoint);
+        void IPerformerInternal.OnTimePoint(Perform perform, string timePoint)
+        {
+            OnTimePoint(perform, timePoint);
+            // Spawned objects hear the performer's time points, as they hear its events.
+            foreach (var objRef in m_vfxCollection) ((IPerformObjectInternal)objRef.Obj)?.OnPerformerTimePoint(perform, timePoint);
+        }
 
         void IPerformerInternal.PlaySFX(PerformSFXSetting sfx) => PlaySFX(sfx);
 
@@ -852,14 +857,15 @@ namespace Utility.GameSystem.PerformerSystem
         {
             foreach (var anim in m_animPerformDict.Values)
             {
-                // Events reach only active anim and state performs first, then this component's
-                // OnEvent hook.
+                // Events reach only active anim and state performs first, then the spawned
+                // objects, then this component's OnEvent hook.
                 if (anim.IsActive)((IPerformInternal)anim).OnEvent(eventKey);
             }
             foreach (var state in m_statePerformCollection)
             {
                 if (state.IsActive)((IPerformInternal)state).OnEvent(eventKey);
             }
+            foreach (var objRef in m_vfxCollection) ((IPerformObjectInternal)objRef.Obj)?.OnPerformerEvent(eventKey);
             OnEvent(eventKey);
         }
 

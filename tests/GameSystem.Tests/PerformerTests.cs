@@ -53,6 +53,16 @@ namespace GameSystem.Tests
             }
         }
 
+        /// <summary>
+        /// A follower that notes the performer's time points and events it hears.
+        /// </summary>
+        public class Listener : FollowPerformObject
+        {
+            public readonly List<string> heard = new List<string>();
+            protected override void OnPerformerTimePoint(Perform perform, string timePoint) => heard.Add(timePoint);
+            protected override void OnPerformerEvent(string eventKey) => heard.Add(eventKey);
+        }
+
         // The asset is loaded from JSON; the prefabs it names are built here, inactive as assets are.
         private static HeroPerformer SpawnHero(TestScene scene)
         {
@@ -75,7 +85,7 @@ namespace GameSystem.Tests
             ((IPerformerInternal)performer).AnimatorList.Add(link.animator);
             asset.generated.prefab = prefab;
 
-            var follower = Effect<FollowPerformObject>(scene);
+            var follower = Effect<Listener>(scene);
             (follower.IsFollow, follower.IsHardFollow) = (true, true);
             asset.performs[2].vfxSettings[0].prefab = asset.performs[4].vfxSettings[1].prefab = follower;
             return scene.Add(Performer.Spawn(asset.GetSetting()) as HeroPerformer);
@@ -113,6 +123,9 @@ namespace GameSystem.Tests
             Assert.Equal("Swing", hero.GetComponent<AudioSource>().PlayedOneShots.Single().clip.name);
             var effect = Assert.Single(hero.spawned);
             TestScene.Near(hero.GetTransform("Body/Hand").position, effect.transform.position);
+            Assert.Same(effect, PerformObject.GetObj(effect.Id));
+            hero.InvokeEvent("Fire");
+            Assert.Equal(new[] { "Hit", "Strike", "Fire" }, ((Listener)effect).heard);
 
             hero.ExitAction();
             Assert.Equal((-1, true), (animator.GetInteger("NextActionIndex"), animator.GetBool("ExitActionTrigger")));
