@@ -53,12 +53,17 @@ namespace Host
             camera.transform.rotation = Quaternion.Euler(45, 0, 0);
             camera.AddComponent<CameraControl>();
             var marker = new GameObject("Marker").AddComponent<Transform_LookAtCamera>();
+            var smoke = new GameObject("Smoke") { transform = { localScale = new Vector3(2, 3, 1) } };
+            var particle = smoke.AddComponent<ParticleSystem>();
+            var byScale = smoke.AddComponent<Particle_MainByScale>();
+            byScale.startSpeed_enabled = true;
             Input.SetAxis("Horizontal", 1);
             Input.SetKey(KeyCode.F, true);
             Frame.Step(0.1f, 10);
 
             Console.WriteLine($"Sfx: {sfxPlayer.GetComponent<AudioSource>().PlayedOneShots.Count} one-shot; music {musicPlayer.GetState(music.GetSetting())} at {musicPlayer.GetPerformTime(music.GetSetting()):F1} s");
             Console.WriteLine($"Camera at {camera.transform.position}, marker faces {marker.transform.forward}");
+            Console.WriteLine($"Smoke start speed x{particle.main.startSpeedMultiplier} from its scale");
         }
     }
 }
