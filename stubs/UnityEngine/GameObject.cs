@@ -15,18 +15,12 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
             transform = (Transform)Attach(typeof(Transform));
             m_live.Add(this);
         }
-
-        public GameObject gameObject => this;
 
         internal Component Attach(Type type)
         {

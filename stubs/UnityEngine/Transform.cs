@@ -33,9 +33,6 @@ namespace UnityEngine
             rotation = worldRotation;
         }
 
-        public int childCount => m_children.Count;
-        public Transform GetChild(int index) => m_children[index];
-
         public Transform Find(string childName) => m_children.Find(c => c.name == childName);
 
         public Vector3 lossyScale => m_parent == null ? localScale : Scale(m_parent.lossyScale, localScale);

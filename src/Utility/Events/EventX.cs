@@ -12,8 +12,6 @@ namespace Utility.Events
 
         public void Add(Action listener) => m_listeners.Add(listener);
 
-        public void Remove(Action listener) => m_listeners.Remove(listener);
-
         public void Clear() => m_listeners.Clear();
 
         public void Invoke()
