@@ -7,7 +7,8 @@ namespace Utility.CryptoSystem
     /// <summary>
     /// AES encryption of a stream with a key derived from a pass phrase (an empty one is allowed).
     /// The salt and IV are made in the constructor and stored raw at the head of the stream, in
-    /// front of the cipher text.
+    /// front of the cipher text. The key is derived once, when the read or write stream is made,
+    /// from the salt in use then.
     /// </summary>
     public class CryptoStreamScope : IDisposable
     {
@@ -31,7 +32,6 @@ namespace Utility.CryptoSystem
             }
 
             m_aes.GenerateIV();
-            DeriveKey();
         }
 
         private void DeriveKey()
@@ -52,7 +52,6 @@ namespace Utility.CryptoSystem
         {
             m_salt = ReadExactly(SaltSize);
             m_aes.IV = ReadExactly(m_aes.BlockSize / 8);
-            DeriveKey();
         }
 
         private byte[] ReadExactly(int count)
@@ -71,11 +70,13 @@ namespace Utility.CryptoSystem
 
         public Stream GetWriteStream()
         {
+            DeriveKey();
             return m_cryptoStream = new CryptoStream(m_inner, m_aes.CreateEncryptor(), CryptoStreamMode.Write);
         }
 
         public Stream GetReadStream()
         {
+            DeriveKey();
             return m_cryptoStream = new CryptoStream(m_inner, m_aes.CreateDecryptor(), CryptoStreamMode.Read);
         }
 
