@@ -25,6 +25,25 @@ namespace Utility
             return type.IsDefined(typeof(TAttribute), inherit);
         }
 
+        /// <summary>
+        /// The properties of the type and of its base types, private ones included, that carry the
+        /// attribute.
+        /// </summary>
+        public static IEnumerable<PropertyInfo> GetPropertiesWithAttribute<TAttribute>(this Type type)
+            where TAttribute : Attribute
+        {
+            // Private properties of base types are found only on the type that declares them.
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic |
+                                       BindingFlags.DeclaredOnly;
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                foreach (var property in t.GetProperties(flags))
+                {
+                    if (property.IsDefined(typeof(TAttribute), true)) yield return property;
+                }
+            }
+        }
+
         private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
         {
             try

@@ -34,16 +34,7 @@ namespace Utility
         {
             if (!m_properties.TryGetValue(type, out var properties))
             {
-                // Private properties of base types are found only on the type that declares them.
-                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic |
-                                           BindingFlags.DeclaredOnly;
-                var list = new List<PropertyInfo>();
-                for (var t = type; t != null; t = t.BaseType)
-                {
-                    list.AddRange(t.GetProperties(flags).Where(p => p.IsDefined(typeof(ResetAttribute), true)));
-                }
-
-                m_properties[type] = properties = list.ToArray();
+                m_properties[type] = properties = type.GetPropertiesWithAttribute<ResetAttribute>().ToArray();
             }
 
             return properties;

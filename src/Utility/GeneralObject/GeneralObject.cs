@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Utility.PoolSystem;
 using Utility.SettingSystem;
 
@@ -74,14 +73,9 @@ namespace Utility.GeneralObject
         private void InitInternalComponents()
         {
             BeforeInitInternalComponents();
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            for (var type = GetType(); type != null; type = type.BaseType)
+            foreach (var property in GetType().GetPropertiesWithAttribute<ComponentAttribute>())
             {
-                foreach (var property in type.GetProperties(flags | BindingFlags.DeclaredOnly))
-                {
-                    if (property.IsDefined(typeof(ComponentAttribute), true) && property.GetValue(this) is IComponent component)
-                        AddComponent(component, property.Name);
-                }
+                if (property.GetValue(this) is IComponent component) AddComponent(component, property.Name);
             }
         }
 
