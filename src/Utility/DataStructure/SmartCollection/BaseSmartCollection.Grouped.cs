@@ -7,8 +7,6 @@ namespace Utility.DataStructure.SmartCollection
 {
     public abstract partial class BaseSmartCollection<T>
     {
-        public int Count => Enumerable.Count(this);
-
         /// <summary>
         /// A view of the items grouped by a key taken from each item when the view is read.
         /// </summary>

@@ -45,6 +45,15 @@ namespace Utility.DataStructure.SmartCollection
             m_items.Clear();
         }
 
+        public int Count
+        {
+            get
+            {
+                Update();
+                return m_items.Count;
+            }
+        }
+
         public IEnumerator<T> GetEnumerator()
         {
             Update();
