@@ -155,7 +155,7 @@ namespace Utility.DataStruct
         {
             if (type == Types.GuidArray)
             {
-                if (guids != null) collection.AddRangeOrNull(guids);
+                collection.AddRangeOrNull(guids);
             }
             else if (HasValue)
             {
