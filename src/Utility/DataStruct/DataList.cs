@@ -7,12 +7,9 @@ namespace Utility.DataStruct
     /// </summary>
     public class DataList : List<Data>
     {
-        public void ClearAndAdd(IEnumerable<Data> items)
-        {
-            Clear();
-            AddRange(items);
-        }
-
+        /// <summary>
+        /// The form for listed values; a sequence goes through CollectionEX.ClearAndAdd.
+        /// </summary>
         public void ClearAndAdd(params Data[] items)
         {
             Clear();
