@@ -19,7 +19,7 @@ namespace Utility
 
         public static float Clamp(this float value, float min, float max, ClampTypes clampType)
         {
-            var clamped = Math.Min(Math.Max(value, min), max);
+            var clamped = value.Clamp(min, max);
             return clampType == ClampTypes.Clamped01 ? (clamped - min) / (max - min) : clamped;
         }
 
