@@ -72,8 +72,13 @@ namespace UnityEngine
             return m_loaded[file] = asset;
         }
 
-        // Unity's rules: public fields and [SerializeField] private ones, never [NonSerialized]
-        // ones; a dictionary class is stored through its fields like any other class.
+        // Unity's rule: public fields and [SerializeField] private ones, never [NonSerialized] or
+        // readonly ones. Object.Instantiate copies the same fields.
+        internal static bool IsSerialized(FieldInfo field) =>
+            (field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized && !field.IsInitOnly;
+
+        // Unity's rules for the fields (IsSerialized); a dictionary class is stored through its
+        // fields like any other class.
         private class UnityContractResolver : DefaultContractResolver
         {
             protected override JsonContract CreateContract(Type objectType)
@@ -97,7 +102,7 @@ namespace UnityEngine
                 for (var type = objectType; type != null; type = type.BaseType)
                 {
                     members.AddRange(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly));
+                        .Where(IsSerialized));
                 }
                 return members;
             }

@@ -48,17 +48,14 @@ namespace UnityEngine
             return copy;
         }
 
-        // Unity copies the serialized fields: public ones and [SerializeField] private ones.
+        // Unity copies the serialized fields (Resources.IsSerialized).
         private static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             for (var type = from.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized && !field.IsInitOnly)
-                    {
-                        field.SetValue(to, Remap(field.GetValue(from), map));
-                    }
+                    if (Resources.IsSerialized(field)) field.SetValue(to, Remap(field.GetValue(from), map));
                 }
             }
         }
