@@ -47,9 +47,14 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() => m_components.OfType<T>().ToArray();
 
+        /// <summary>
+        /// The components of this object and those below it; objects inactive in the hierarchy
+        /// only when includeInactive, as in Unity.
+        /// </summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            return transform.SelfAndDescendants().SelectMany(t => t.gameObject.m_components.OfType<T>()).ToArray();
+            return transform.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
+                .SelectMany(t => t.gameObject.m_components.OfType<T>()).ToArray();
         }
 
         internal override void OnDestroyObject()
@@ -74,7 +79,7 @@ namespace UnityEngine
             if (activeSelf == value) return;
             // The behaviours that are active in the hierarchy while this one is on change state.
             activeSelf = true;
-            var changed = activeInHierarchy ? GetComponentsInChildren<MonoBehaviour>().Where(b => b.gameObject.activeInHierarchy).ToArray() : new MonoBehaviour[0];
+            var changed = GetComponentsInChildren<MonoBehaviour>();
             activeSelf = value;
             foreach (var behaviour in changed)
             {
