@@ -107,22 +107,17 @@ namespace GameSystem.Tests
     /// </summary>
     public class EffectorFixture
     {
-        private const string Ns = "Utility.GameSystem.LogicFramework.";
-
         public EffectorFixture()
         {
-            Resources.Folder = Directory.CreateTempSubdirectory().FullName;
-            Write("LogicCenterSettingObject", """{"$type":"@LogicCenterSettingObject, Utility.GameSystem"}""");
-            Write("Buff", """
+            TestAssets.NewLogicFolder();
+            TestAssets.Write("Buff", """
                 {"$type":"GameSystem.Tests.EBuffObject, GameSystem.Tests","effector":{"onEventSettings":[{"eventKey":"EUnit::OnHit",
-                 "expressionTree":{"root":{"children":[{"nodeType":"DoAction","param":{"$type":"@ExpressionTree.DoActionNode+Setting, Utility.GameSystem",
+                 "expressionTree":{"root":{"children":[{"nodeType":"DoAction","param":{"$type":"Utility.GameSystem.LogicFramework.ExpressionTree.DoActionNode+Setting, Utility.GameSystem",
                   "actionKey":"EPet::Heal","targetSetting":{"type":"Relation","relationKey":"EUnit::Partner"},
                   "paramDataSetting":{"returnSettings":[{"isExpression":true,"expression":{"expressionStr":"p0 * 2"}}]}}}]}}}]}}
                 """);
             UtilityInitializer.Init();
         }
-
-        private static void Write(string name, string json) => File.WriteAllText(Path.Combine(Resources.Folder, name + ".json"), json.Replace("@", Ns));
     }
 
     [Collection("Global")]

@@ -124,9 +124,7 @@ namespace GameSystem.Tests
     {
         public LogicCoreFixture()
         {
-            UnityEngine.Resources.Folder = Directory.CreateTempSubdirectory().FullName;
-            File.WriteAllText(Path.Combine(UnityEngine.Resources.Folder, "LogicCenterSettingObject.json"),
-                "{\"$type\":\"Utility.GameSystem.LogicFramework.LogicCenterSettingObject, Utility.GameSystem\"}");
+            TestAssets.NewLogicFolder();
             UtilityInitializer.Init();
             Assert.NotNull(LogicCenter.Setting);
         }

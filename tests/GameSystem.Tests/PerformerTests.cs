@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Utility;
@@ -66,8 +65,8 @@ namespace GameSystem.Tests
         // The asset is loaded from JSON; the prefabs it names are built here, inactive as assets are.
         private static HeroPerformer SpawnHero(TestScene scene)
         {
-            Resources.Folder = Directory.CreateTempSubdirectory().FullName;
-            File.WriteAllText(Path.Combine(Resources.Folder, "Hero.json"), HeroJson);
+            TestAssets.NewFolder();
+            TestAssets.Write("Hero", HeroJson);
             var asset = Resources.Load<PerformerSettingObject>("Hero");
 
             var prefab = scene.Add("Hero");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Utility.GeneralObject;
 using Utility;
 using Utility.GameSystem.LogicFramework;
@@ -84,13 +83,12 @@ namespace GameSystem.Tests
     {
         public StatusFixture()
         {
-            UnityEngine.Resources.Folder = Directory.CreateTempSubdirectory().FullName;
-            Write("LogicCenterSettingObject", """{"$type":"Utility.GameSystem.LogicFramework.LogicCenterSettingObject, Utility.GameSystem"}""");
-            Write("Poison", """
+            TestAssets.NewLogicFolder();
+            TestAssets.Write("Poison", """
                 {"$type":"GameSystem.Tests.SStatusObject, GameSystem.Tests","order":2,"statusType":"Negative","statusMergeType":"AdvanceMerge",
                  "differentSourceMergeType":"Distinct","lifeTimeMergeType":"TakeMax","layerMergeType":"Add","valueMergeType_0":"Add"}
                 """);
-            Write("Shield", """
+            TestAssets.Write("Shield", """
                 {"$type":"GameSystem.Tests.SStatusObject, GameSystem.Tests","order":1,"statusType":"Positive","layerRoundingType":"Floor",
                  "stats":{"dataList":[{"property":"SHero::Atk","list":[{"component":"ExtraAdded","data":{"type":"Number","number":5}}]}]},
                  "effector":{"onEventSettings":[{"eventKey":"SHero::OnHit","expressionTree":{"root":{"children":[{"nodeType":"DoAction",
@@ -98,11 +96,9 @@ namespace GameSystem.Tests
                    "actionKey":"SStatus::AddLayer","targetSetting":{"type":"Self"},
                    "paramDataSetting":{"returnSettings":[{"data":{"type":"Number","number":-1}}]}}}]}}}]}}
                 """);
-            Write("Mark", """{"$type":"GameSystem.Tests.SStatusObject, GameSystem.Tests","statusMergeType":"AlwaysOverride"}""");
+            TestAssets.Write("Mark", """{"$type":"GameSystem.Tests.SStatusObject, GameSystem.Tests","statusMergeType":"AlwaysOverride"}""");
             UtilityInitializer.Init();
         }
-
-        private static void Write(string name, string json) => File.WriteAllText(Path.Combine(UnityEngine.Resources.Folder, name + ".json"), json);
     }
 
     [Collection("Global")]

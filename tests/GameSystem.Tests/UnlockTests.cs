@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using UnityEngine;
 using Newtonsoft.Json;
 using Utility;
 using Utility.DataStruct;
@@ -79,7 +77,7 @@ namespace GameSystem.Tests
     public class UnlockTests
     {
         /// <summary>
-        /// Writes one unlock asset a setting into a new resources folder: Door is Manual, Gate
+        /// Writes one unlock asset a setting into the resources folder: Door is Manual, Gate
         /// unlocks when Gold reaches 10 (and holds gateFields), Free is AlwaysUnlock and Never
         /// AlwaysLock.
         /// </summary>
@@ -92,12 +90,12 @@ namespace GameSystem.Tests
         }
 
         private static void Write(string name, string objectType, string fields) =>
-            File.WriteAllText(Path.Combine(Resources.Folder, name + ".json"), $"{{\"$type\":\"{objectType}, GameSystem.Tests\",{fields}}}");
+            TestAssets.Write(name, $"{{\"$type\":\"{objectType}, GameSystem.Tests\",{fields}}}");
 
         [Fact]
         public void UnlockableCollection_UnlocksByTypeKeyAndDataTable()
         {
-            Resources.Folder = Directory.CreateTempSubdirectory().FullName;
+            TestAssets.NewFolder();
             WriteUnlockAssets("GameSystem.Tests.TUnlockObject");
             SettingCenter.LoadSettings();
             var collection = new TUnlockCollection();
@@ -137,9 +135,7 @@ namespace GameSystem.Tests
         [Fact]
         public void LogicUnlockableCollection_FilledOnSpawn_UnlocksQueriesSavesRestoresAndRunsEffector()
         {
-            Resources.Folder = Directory.CreateTempSubdirectory().FullName;
-            File.WriteAllText(Path.Combine(Resources.Folder, "LogicCenterSettingObject.json"),
-                "{\"$type\":\"Utility.GameSystem.LogicFramework.LogicCenterSettingObject, Utility.GameSystem\"}");
+            TestAssets.NewLogicFolder();
             // Gate's effector adds 3 to the entity's Bonus.
             WriteUnlockAssets("GameSystem.Tests.TLogicUnlockObject", """
                 ,"effector":{"onQuerySettings":[{"propertyComponent":{"propertyKey":"TUnlocks::Bonus","componentKey":"Base"},
