@@ -142,9 +142,8 @@ namespace Utility.GameSystem.CameraSystem
             var dele = Input.mouseScrollDelta * -1;
 
             eulerAngles += new Vector3(depAngleUnit, 0, 0) * dele.y;
-            // Yaw and roll are reset to zero, so any local yaw, such as from the F orbit, is
-            // undone over the next frames.
-            eulerAngles = new Vector3(Mathf.Clamp(CheckAngle(eulerAngles.x), 0, 90), 0, 0);
+            // Roll is reset to zero; the yaw, such as from the F orbit, is kept.
+            eulerAngles = new Vector3(Mathf.Clamp(CheckAngle(eulerAngles.x), 0, 90), eulerAngles.y, 0);
             // 处理俯角
             camera.transform.localEulerAngles = Vector3.Slerp(camera.transform.localEulerAngles, eulerAngles, Time.deltaTime * interDepSpeed);
         }

@@ -106,7 +106,8 @@ namespace UnityEngine
             }
         }
 
-        private static float Wrap(float angle) => angle < 0 ? angle + 360 : angle;
+        // A value within float error of 0 reads as 0, not 360.
+        private static float Wrap(float angle) => angle < -1e-4f ? angle + 360 : Math.Max(angle, 0);
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
             a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,

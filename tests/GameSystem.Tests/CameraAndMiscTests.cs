@@ -19,11 +19,14 @@ namespace GameSystem.Tests
             camera.rotation = Quaternion.Euler(45, 0, 0);
             camera.gameObject.AddComponent<CameraControl>();
 
-            // F turns the camera by 45 degrees round the ground point its forward ray hits, (0, 0, 0).
+            // F turns the camera by 45 degrees round the ground point its forward ray hits, (0, 0, 0),
+            // and the pitch easing of the next frames keeps that yaw.
             Input.SetKey(KeyCode.F, true);
-            Frame.Step(0.1f);
+            Frame.Step(0.05f);
             Input.SetKey(KeyCode.F, false);
+            Frame.Step(0.05f, 4);
             Near(new Vector3(-7.071f, 10, -7.071f), camera.position);
+            Near(new Vector3(45, 45, 0), camera.localEulerAngles);
 
             Input.SetAxis("Horizontal", 1);
             Input.SetAxis("Vertical", -1);
