@@ -200,7 +200,7 @@ namespace Utility.GameSystem.LocalizationSystem
             if (DebugMode)
             {
                 Debug.LogWarning("[Localization]Failed on get text: " + blockPath + ":" + textKey + " from pack " +
-                                  pack.Key);
+                                  pack?.Key);
             }
         }
 
@@ -208,7 +208,7 @@ namespace Utility.GameSystem.LocalizationSystem
         {
             if (DebugMode)
             {
-                Debug.LogWarning("[Localization]Failed on get GUI xml content from pack " + pack.Key);
+                Debug.LogWarning("[Localization]Failed on get GUI xml content from pack " + pack?.Key);
             }
         }
     }

@@ -28,5 +28,15 @@ namespace GameSystem.Tests
             Assert.Equal("gone", LocalizationCenter.GetText("UI", "Title", "gone"));
             Assert.Equal("<zh/>", LocalizationCenter.GetGuiXmlContent());
         }
+
+        [Fact]
+        public void LocalizationCenter_WithNoPackGivesTheKeyAndEmptyXml()
+        {
+            TestAssets.NewFolder();
+            TestAssets.Write("Localization", """{"$type":"Utility.GameSystem.LocalizationSystem.LocalizationSettingObject, Utility.GameSystem","debugMode":true,"fallbackLanguagePack":{"m_Name":"None"}}""");
+            SettingCenter.LoadSettings();
+            LocalizationCenter.LoadSettings(true);
+            Assert.Equal(("hi", ""), (LocalizationCenter.GetText("UI", "Title", "hi"), LocalizationCenter.GetGuiXmlContent()));
+        }
     }
 }
