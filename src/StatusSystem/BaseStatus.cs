@@ -285,7 +285,7 @@ namespace Utility.GameSystem.StatusSystem
                     }
                 }
 
-                if (setting.DifferentSourceMergeType == BaseStatusSetting.DifferentSourceMergeTypes.Override)
+                if (setting.SourceIdMergeType == BaseStatusSetting.SourceIdMergeTypes.Override)
                 {
                     SourceId.Value = source.SourceId;
                 }

@@ -77,7 +77,8 @@ namespace GameSystem.Tests
 
     /// <summary>
     /// The assets: Poison stacks layers from one source and keeps other sources apart; Shield
-    /// adds 5 attack to its owner and loses a layer on each hit; Mark is overridden by a new one.
+    /// adds 5 attack to its owner and loses a layer on each hit; Mark is overridden by a new one;
+    /// Brand merges other sources, takes the incoming source, and removes itself on its first tick.
     /// </summary>
     public class StatusFixture
     {
@@ -97,6 +98,12 @@ namespace GameSystem.Tests
                    "paramDataSetting":{"returnSettings":[{"data":{"type":"Number","number":-1}}]}}}]}}}]}}
                 """);
             TestAssets.Write("Mark", """{"$type":"GameSystem.Tests.SStatusObject, GameSystem.Tests","statusMergeType":"AlwaysOverride"}""");
+            TestAssets.Write("Brand", """
+                {"$type":"GameSystem.Tests.SStatusObject, GameSystem.Tests","statusMergeType":"AdvanceMerge","differentSourceMergeType":"Merge",
+                 "sourceIdMergeType":"Override","effector":{"onEventSettings":[{"eventKey":"SStatus::OnLifeUpdate","expressionTree":{"root":{"children":[
+                  {"nodeType":"DoAction","param":{"$type":"Utility.GameSystem.LogicFramework.ExpressionTree.DoActionNode+Setting, Utility.GameSystem",
+                   "actionKey":"SStatus::RemoveSelf","targetSetting":{"type":"Self"}}}]}}}]}}
+                """);
             UtilityInitializer.Init();
         }
     }
@@ -208,6 +215,15 @@ namespace GameSystem.Tests
             Assert.Empty(hero.Heard);
             Assert.Null(LogicCenter.GetEntity(id));
             Assert.Equal(Guid.Empty, mark.SourceId.Value);
+        }
+
+        [Fact]
+        public void SourceIdMergeOverride_TakesIncomingSource()
+        {
+            var hero = SimplePools.Spawn<SHero>();
+            var brand = hero.Statuses.Add("Brand", A);
+            Assert.Same(brand, hero.Statuses.Add("Brand", B));
+            Assert.Equal(B, brand.SourceId.Value);
         }
 
         private static List<BaseStatus> ToList(C_BaseStatusGroup group)
