@@ -38,6 +38,10 @@ namespace Utility.GameSystem.StatusSystem
         protected List<BaseStatus> statusList = new List<BaseStatus>();
         protected Dictionary<Guid, BaseStatus> idStatusDict = new Dictionary<Guid, BaseStatus>();
 
+        // Set while statuses are ticked or checked: a removal asked for then only marks the status
+        // dead, and RemoveDiedStatus takes it out after its check loop.
+        private bool m_Ticking;
+
         public readonly Statuses statuses = new Statuses();
 
         public int Count => statusList.Count;
@@ -91,7 +95,11 @@ namespace Utility.GameSystem.StatusSystem
         {
             // Guards against removing twice. A status already gone from idStatusDict is ignored,
             // so it is never disconnected, despawned or announced a second time.
-            if (idStatusDict.ContainsKey(status.Id))
+            if (m_Ticking)
+            {
+                status.Data.Alive = false;
+            }
+            else if (idStatusDict.ContainsKey(status.Id))
             {
                 LogicUtility.Disconnect(Obj.Id, status.Id);
                 statuses.Remove(status);
@@ -282,6 +290,7 @@ namespace Utility.GameSystem.StatusSystem
 
             // Dead statuses are gathered first and removed afterwards, because removing them while
             // walking statusList would shift the indices.
+            m_Ticking = true;
             for (var i = 0; i < statusList.Count; i++)
             {
                 var status = statusList[i];
@@ -299,6 +308,7 @@ namespace Utility.GameSystem.StatusSystem
                 }
             }
 
+            m_Ticking = false;
             if (removeBuffer != null)
             {
                 var removeList = (List<BaseStatus>) removeBuffer;
@@ -317,6 +327,7 @@ namespace Utility.GameSystem.StatusSystem
         {
             // Lifetimes are all advanced first, and expired statuses are removed after the loop,
             // so removals never shift indices during the update.
+            m_Ticking = true;
             for (var i = 0; i < statusList.Count; i++)
             {
                 statusList[i].UpdateLifeTime(dt);

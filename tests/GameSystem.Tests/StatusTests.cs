@@ -226,6 +226,18 @@ namespace GameSystem.Tests
             Assert.Equal(B, brand.SourceId.Value);
         }
 
+        [Fact]
+        public void RemoveSelfWhileTicked_DespawnsAfterLoop_NextStillTicked()
+        {
+            var hero = SimplePools.Spawn<SHero>();
+            var id = hero.Statuses.Add("Brand", A).Id;
+            var poison = hero.Statuses.Add("Poison", A, 3);
+            hero.Statuses.UpdateLifeTime(1);
+            Assert.Null(LogicCenter.GetEntity(id));
+            Assert.Equal(new BaseStatus[] { poison }, ToList(hero.Statuses));
+            Assert.Equal(2, poison.LifeTime);
+        }
+
         private static List<BaseStatus> ToList(C_BaseStatusGroup group)
         {
             var list = new List<BaseStatus>();
