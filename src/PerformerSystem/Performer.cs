@@ -34,7 +34,7 @@ namespace Utility.GameSystem.PerformerSystem
 
         PerformerSettingObject IPerformerInternal.SettingObj { set => settingObj = value; }
 
-        public virtual bool EnableVFX { get; protected set; }
+        public virtual bool EnableVFX { get; protected set; } = true;
 
         #endregion
 

@@ -36,13 +36,13 @@ namespace GameSystem.Tests
             """;
 
         /// <summary>
-        /// A game's performer type: shows effects, and keeps the ones it spawns for the test.
+        /// A game's performer type: can hide effects, and keeps the ones it spawns for the test.
         /// </summary>
         public class HeroPerformer : Performer
         {
             public readonly List<VFXPerformObject> spawned = new List<VFXPerformObject>();
 
-            public override bool EnableVFX => true;
+            public void HideVFX() => EnableVFX = false;
 
             protected override VFXPerformObject SpawnVFX(Perform perform, PerformVFXSetting vfx)
             {
@@ -211,6 +211,12 @@ namespace GameSystem.Tests
                 var reach = prefab is LinearScaleTargetedPerformObject ? scale.z : Vector3.Distance(Vector3.zero, hitAt);
                 Assert.True(Math.Abs(reach - target.position.magnitude) <= flight.MinDistance, $"{prefab.name} reached {reach}");
             }
+
+            // A game's performer that hides effects despawns a flight at its first update.
+            hero.HideVFX();
+            hero.InvokeEvent("Fire");
+            Frame.Step(0.01f);
+            Assert.False(hero.spawned.Last().gameObject.activeSelf);
         }
 
         [Fact]
