@@ -119,9 +119,9 @@ namespace Utility.GameSystem.PerformerSystem
         protected override void OnSpawn(PoolEventContext context)
         {
             base.OnSpawn(context);
-            // A spawned instance goes back to the default pose unless the animators already report
-            // it, so a reused instance does not keep a pose from its last use.
-            if (Setting?.DefaultPose != null && !IsInPose(Setting.DefaultPose.Key))
+            // A spawned instance goes back to the default pose, so a reused instance does not keep a
+            // pose from its last use.
+            if (Setting?.DefaultPose != null)
                 EnterPose(Setting.DefaultPose);
         }
 
@@ -200,10 +200,9 @@ namespace Utility.GameSystem.PerformerSystem
 
         private void Start()
         {
-            // The same default-pose check runs in Start, OnEnable and OnSpawn, so the pose is set
-            // whichever of these runs first; the IsInPose check keeps the repeated calls from
-            // setting it again.
-            if (Setting?.DefaultPose != null && !IsInPose(Setting.DefaultPose.Key))
+            // The same default pose is entered in Start, OnEnable and OnSpawn, so the pose is set
+            // whichever of these runs first.
+            if (Setting?.DefaultPose != null)
                 EnterPose(Setting.DefaultPose);
         }
 
@@ -218,7 +217,7 @@ namespace Utility.GameSystem.PerformerSystem
 
         private void OnEnable()
         {
-            if (Setting?.DefaultPose != null && !IsInPose(Setting.DefaultPose.Key))
+            if (Setting?.DefaultPose != null)
                 EnterPose(Setting.DefaultPose);
         }
 

@@ -107,6 +107,10 @@ namespace GameSystem.Tests
             var hero = SpawnHero(scene);
             var animator = hero.GetComponent<Animator>();
             Assert.Equal((1, "Idle"), (animator.GetInteger("PoseIndex"), hero.CurrentPose.Setting.Key));
+            // Handed back by the pool, its animator still reports Idle.
+            hero.Despawn();
+            Assert.Same(hero, Performer.Spawn(hero.Setting));
+            Assert.Equal("Idle", hero.CurrentPose?.Setting.Key);
             hero.EnterPose("Walk");
             Assert.Equal(0, animator.GetInteger("PoseIndex"));
             Assert.True(hero.IsInPose("Walk"));
