@@ -244,6 +244,13 @@ namespace GameSystem.Tests
                 Assert.Equal(z, ((TargetedPerformObject)hero.spawned[0]).TargetPosition.z);
             }
 
+            // ManyToMany waves 0.25 s apart, in frames of 0.125 s: the first in the first frame.
+            (vfx.targetRelationType, vfx.spawnInterval) = (Relations.ManyToMany, 0.25f);
+            hero.spawned.Clear();
+            hero.InvokeEvent("Fire");
+            Assert.Equal(new[] { 4, 4, 8, 8, 9 }, Enumerable.Range(0, 5).Select(_ => { Frame.Step(0.125f); return hero.spawned.Count; }));
+            vfx.spawnInterval = 0;
+
             shoot.TargetList.Clear();
             foreach (var relation in Enum.GetValues<Relations>())
             {

@@ -81,6 +81,8 @@ namespace Utility.TaskSystem
                     switch (routine.Current)
                     {
                         case Task task:
+                            // A yielded task begins in this step, with none of its time.
+                            if (((ITaskInternal)task).Tick(0)) continue;
                             m_waiting = task;
                             return false;
                         case IEnumerator nested:
