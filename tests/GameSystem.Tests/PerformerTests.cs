@@ -36,13 +36,13 @@ namespace GameSystem.Tests
             """;
 
         /// <summary>
-        /// A game's performer type: shows effects, and keeps the ones it spawns for the test.
+        /// A game's performer type: can hide effects, and keeps the ones it spawns for the test.
         /// </summary>
         public class HeroPerformer : Performer
         {
             public readonly List<VFXPerformObject> spawned = new List<VFXPerformObject>();
 
-            public override bool EnableVFX => true;
+            public void HideVFX() => EnableVFX = false;
 
             protected override VFXPerformObject SpawnVFX(Perform perform, PerformVFXSetting vfx)
             {
@@ -107,6 +107,10 @@ namespace GameSystem.Tests
             var hero = SpawnHero(scene);
             var animator = hero.GetComponent<Animator>();
             Assert.Equal((1, "Idle"), (animator.GetInteger("PoseIndex"), hero.CurrentPose.Setting.Key));
+            // Handed back by the pool, its animator still reports Idle.
+            hero.Despawn();
+            Assert.Same(hero, Performer.Spawn(hero.Setting));
+            Assert.Equal("Idle", hero.CurrentPose?.Setting.Key);
             hero.EnterPose("Walk");
             Assert.Equal(0, animator.GetInteger("PoseIndex"));
             Assert.True(hero.IsInPose("Walk"));
@@ -211,6 +215,12 @@ namespace GameSystem.Tests
                 var reach = prefab is LinearScaleTargetedPerformObject ? scale.z : Vector3.Distance(Vector3.zero, hitAt);
                 Assert.True(Math.Abs(reach - target.position.magnitude) <= flight.MinDistance, $"{prefab.name} reached {reach}");
             }
+
+            // A game's performer that hides effects despawns a flight at its first update.
+            hero.HideVFX();
+            hero.InvokeEvent("Fire");
+            Frame.Step(0.01f);
+            Assert.False(hero.spawned.Last().gameObject.activeSelf);
         }
 
         [Fact]
@@ -233,6 +243,13 @@ namespace GameSystem.Tests
                 Assert.Equal(new[] { 4, 4, 1 }, hero.spawned.Select(f => ((TargetedPerformObject)f).PosRefs.Count));
                 Assert.Equal(z, ((TargetedPerformObject)hero.spawned[0]).TargetPosition.z);
             }
+
+            // ManyToMany waves 0.25 s apart, in frames of 0.125 s: the first in the first frame.
+            (vfx.targetRelationType, vfx.spawnInterval) = (Relations.ManyToMany, 0.25f);
+            hero.spawned.Clear();
+            hero.InvokeEvent("Fire");
+            Assert.Equal(new[] { 4, 4, 8, 8, 9 }, Enumerable.Range(0, 5).Select(_ => { Frame.Step(0.125f); return hero.spawned.Count; }));
+            vfx.spawnInterval = 0;
 
             shoot.TargetList.Clear();
             foreach (var relation in Enum.GetValues<Relations>())
