@@ -104,7 +104,7 @@ namespace Utility.GameSystem.SaveSystem
             // unchanged.
             info.saveDate = DateTime.Now;
             Directory.SetInfo(info);
-            Directory.Save();
+            Directory.GetFile(SaveUtility.Key_Info).Save();
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Utility.GameSystem.SaveSystem
             info.version = Application.version;
             
             Directory.SetInfo(info);
-            Directory.Save();
+            Directory.GetFile(SaveUtility.Key_Info).Save();
         }
 
         #endregion

@@ -38,6 +38,7 @@ namespace GameSystem.Tests
             manager.SaveData("plain", new List<int> { 1, 2 });
             manager.SaveData("secret", new List<int> { 3 });
             manager.SetSaveInfo();
+            NewManager("pw").SetSaveInfo(); // a session that loads no slot writes only the Info
 
             var restarted = NewManager("pw");
             Assert.Equal(new[] { 1, 2 }, restarted.LoadData("plain"));
