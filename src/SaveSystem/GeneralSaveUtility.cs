@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Utility.GameSystem.SaveSystem.Internal;
 
 namespace Utility.GameSystem.SaveSystem
@@ -406,10 +407,17 @@ namespace Utility.GameSystem.SaveSystem
                 return false;
             }
 
-            // The stored value must really be a T; the cast throws otherwise, for example after
-            // deserialising into a different type.
-            data = (T)dataDict[t][key];
+            data = As<T>(dataDict[t][key]);
             return true;
+        }
+
+        /// <summary>
+        /// JSON keeps no type for a bare number, so a reloaded int or float reads back as Int64 or
+        /// Double; a value that is not a T yet is converted to T.
+        /// </summary>
+        private static T As<T>(object value)
+        {
+            return value is T || value == null ? (T)value : JToken.FromObject(value).ToObject<T>();
         }
 
         public bool LoadAll<T>(out T[] dataArray)
@@ -429,7 +437,7 @@ namespace Utility.GameSystem.SaveSystem
 
             // Returns false when the type has no values, even though dataArray is then an empty
             // array and not null.
-            dataArray = dataDict[t].Values.Select(v => (T)v).ToArray();
+            dataArray = dataDict[t].Values.Select(v => As<T>(v)).ToArray();
             return dataArray.Length != 0;
         }
 

@@ -77,6 +77,7 @@ namespace GameSystem.Tests
             GeneralSaveUtility.SaveObject("prefs", new Prefs { volume = 7 }, "audio");
             GeneralSaveUtility.SaveObject("prefs", new Prefs { volume = 9 }, "music");
             GeneralSaveUtility.SaveObject("prefs", "en", "language");
+            GeneralSaveUtility.SaveObject("prefs", 3, "count");
             GeneralSaveUtility.DeleteObject<Prefs>("prefs", "music");
             GeneralSaveUtility.SaveContexts();
             GeneralSaveUtility.SaveObject("prefs", new Prefs { volume = 1 }, "audio");
@@ -86,6 +87,8 @@ namespace GameSystem.Tests
             Assert.Equal(7, prefs.Single().volume);
             Assert.True(GeneralSaveUtility.LoadObject("prefs", "language", out string language));
             Assert.Equal("en", language);
+            Assert.True(GeneralSaveUtility.LoadObject("prefs", "count", out int count));
+            Assert.Equal(3, count);
         }
 
         private class Node : ISavable
