@@ -303,9 +303,8 @@ namespace Utility.GameSystem.SaveSystem
         /// </summary>
         public static void LoadContext(string fileName)
         {
-            // Wraps the loaded context in a copy; if LoadData returns null the copy constructor
-            // reads copy.dataDict and throws.
-            saveLoadContextDict[fileName] = new GeneralSaveLoadContext(Manager.LoadData(fileName));
+            // Wraps the loaded context in a copy; a file not on disk yet gives an empty context.
+            saveLoadContextDict[fileName] = new GeneralSaveLoadContext(Manager.LoadData(fileName) ?? new GeneralSaveLoadContext());
         }
 
         /// <summary>

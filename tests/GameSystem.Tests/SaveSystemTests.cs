@@ -73,6 +73,8 @@ namespace GameSystem.Tests
             Assert.False(GeneralSaveUtility.LoadObject("prefs", "audio", out Prefs _));
             GeneralSaveUtility.InitContext(new MultipleSaveFilesInfo("Prefs", new SaveFileInfo { fileName = "prefs" }));
             Assert.False(GeneralSaveUtility.LoadObject("unknown", "audio", out Prefs _));
+            GeneralSaveUtility.LoadContext("prefs"); // not on disk yet: an empty context
+            Assert.False(GeneralSaveUtility.LoadObject("prefs", "audio", out Prefs _));
 
             GeneralSaveUtility.SaveObject("prefs", new Prefs { volume = 7 }, "audio");
             GeneralSaveUtility.SaveObject("prefs", new Prefs { volume = 9 }, "music");
