@@ -13,7 +13,7 @@ namespace Utility.GameSystem.SaveSystem
         /// The live object is only bound at save or load time and is never written to JSON.
         /// </summary>
         [JsonIgnore]
-        public ISavable Obj { get; private set; }
+        public ISavable Obj { get; internal set; }
 
 
         protected abstract void OnSaveData(SaveContext context);

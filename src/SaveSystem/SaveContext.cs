@@ -41,6 +41,8 @@ namespace Utility.GameSystem.SaveSystem
             RootContext = null;
 
             Obj = null;
+            // The data's binding to its object ends with the save or load.
+            Data.Obj = null;
             Data = null;
 
             m_contextDict.Clear();

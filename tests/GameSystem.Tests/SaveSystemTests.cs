@@ -132,6 +132,10 @@ namespace GameSystem.Tests
 
             PipelineSaveUtility.InitContext(new MultipleSaveFilesInfo("Game", new SaveFileInfo { fileName = "slot" }));
             PipelineSaveUtility.SaveObject(root, "slot");
+            var (first, second) = (new Node(), new Node());
+            PipelineSaveUtility.LoadObject(first, "slot");
+            PipelineSaveUtility.LoadObject(second, "slot");
+            Assert.NotSame(first.links[0], second.links[0]); // neither the live a nor the last load's
             PipelineSaveUtility.SaveContexts();
             PipelineSaveUtility.LoadContext("slot");
             Assert.True(PipelineSaveUtility.CheckObject("slot"));
