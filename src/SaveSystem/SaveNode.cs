@@ -43,6 +43,8 @@ namespace Utility.GameSystem.SaveSystem
         
         public override bool Exist()
         {
+            // DirectoryInfo caches its first answer, so it is refreshed to see folders made since.
+            dirInfo.Refresh();
             return dirInfo.Exists;
         }
 

@@ -166,10 +166,12 @@ namespace GameSystem.Tests
         public void BaseSaveManager_CustomTreeSavesAndRebuildsFromDisk()
         {
             var world = new TreeManager().Tree.GetDirectory("World");
+            Assert.False(world.Exist());
             ((SaveNode_File<string>)world.GetFile("Settings")).DataObj = "hard";
             var slot = (SaveNode_File<int>)world.GetDirectory<SaveNode_ChildGroup>("Slots").AddChild("one");
             slot.DataObj = 5;
             world.Save();
+            Assert.True(world.Exist());
 
             var tree = new TreeManager().Tree;
             Assert.True(tree.LoadInfo());
