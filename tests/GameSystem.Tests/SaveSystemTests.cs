@@ -38,6 +38,7 @@ namespace GameSystem.Tests
             manager.SaveData("plain", new List<int> { 1, 2 });
             manager.SaveData("secret", new List<int> { 3 });
             manager.SetSaveInfo();
+            NewManager("pw").SetSaveInfo(); // a session that loads no slot writes only the Info
 
             var restarted = NewManager("pw");
             Assert.Equal(new[] { 1, 2 }, restarted.LoadData("plain"));
@@ -72,10 +73,13 @@ namespace GameSystem.Tests
             Assert.False(GeneralSaveUtility.LoadObject("prefs", "audio", out Prefs _));
             GeneralSaveUtility.InitContext(new MultipleSaveFilesInfo("Prefs", new SaveFileInfo { fileName = "prefs" }));
             Assert.False(GeneralSaveUtility.LoadObject("unknown", "audio", out Prefs _));
+            GeneralSaveUtility.LoadContext("prefs"); // not on disk yet: an empty context
+            Assert.False(GeneralSaveUtility.LoadObject("prefs", "audio", out Prefs _));
 
             GeneralSaveUtility.SaveObject("prefs", new Prefs { volume = 7 }, "audio");
             GeneralSaveUtility.SaveObject("prefs", new Prefs { volume = 9 }, "music");
             GeneralSaveUtility.SaveObject("prefs", "en", "language");
+            GeneralSaveUtility.SaveObject("prefs", 3, "count");
             GeneralSaveUtility.DeleteObject<Prefs>("prefs", "music");
             GeneralSaveUtility.SaveContexts();
             GeneralSaveUtility.SaveObject("prefs", new Prefs { volume = 1 }, "audio");
@@ -85,6 +89,8 @@ namespace GameSystem.Tests
             Assert.Equal(7, prefs.Single().volume);
             Assert.True(GeneralSaveUtility.LoadObject("prefs", "language", out string language));
             Assert.Equal("en", language);
+            Assert.True(GeneralSaveUtility.LoadObject("prefs", "count", out int count));
+            Assert.Equal(3, count);
         }
 
         private class Node : ISavable
@@ -126,6 +132,10 @@ namespace GameSystem.Tests
 
             PipelineSaveUtility.InitContext(new MultipleSaveFilesInfo("Game", new SaveFileInfo { fileName = "slot" }));
             PipelineSaveUtility.SaveObject(root, "slot");
+            var (first, second) = (new Node(), new Node());
+            PipelineSaveUtility.LoadObject(first, "slot");
+            PipelineSaveUtility.LoadObject(second, "slot");
+            Assert.NotSame(first.links[0], second.links[0]); // neither the live a nor the last load's
             PipelineSaveUtility.SaveContexts();
             PipelineSaveUtility.LoadContext("slot");
             Assert.True(PipelineSaveUtility.CheckObject("slot"));
@@ -156,10 +166,12 @@ namespace GameSystem.Tests
         public void BaseSaveManager_CustomTreeSavesAndRebuildsFromDisk()
         {
             var world = new TreeManager().Tree.GetDirectory("World");
+            Assert.False(world.Exist());
             ((SaveNode_File<string>)world.GetFile("Settings")).DataObj = "hard";
             var slot = (SaveNode_File<int>)world.GetDirectory<SaveNode_ChildGroup>("Slots").AddChild("one");
             slot.DataObj = 5;
             world.Save();
+            Assert.True(world.Exist());
 
             var tree = new TreeManager().Tree;
             Assert.True(tree.LoadInfo());
