@@ -40,7 +40,7 @@ namespace GameSystem.Tests
         [PropertyEnum]
         public static class P
         {
-            [NumberComplex("生命", true, 100, false, true)] public const string Hp = "Hp";
+            [NumberComplex("生命", true, 100, false, true), CanDisable(true)] public const string Hp = "Hp";
             [Number("攻击"), Param_Number(0, "倍数")] public const string Atk = "Atk";
             [NumberStandard("速度", true, 5)] public const string Speed = "Speed";
             [Enum("阵营", typeof(TSide), TSide.Blue)] public const string Side = "Side";
@@ -199,6 +199,7 @@ namespace GameSystem.Tests
             // Base 100 + 20, times 1.5, plus 10 is 190, held to the item's Max of 150.
             Assert.Equal(150, unit.LocalQuery("Hp").ExecuteAsDouble());
             Assert.Equal(40, unit.Query("TUnit", "Hp", "Overflow").ExecuteAsDouble());
+            Assert.True(unit.Query("TUnit", "Hp", "Enabled").Execute().AsBool());
             Assert.Equal(120, unit.LocalQuery("Hp").AddFilter(t => !(t.Item2 is TItem)).ExecuteAsDouble());
             Assert.Equal(30, unit.LocalQuery("Atk").SetParams(3).ExecuteAsDouble());
             unit.AddComponent(new TAtkBonus());

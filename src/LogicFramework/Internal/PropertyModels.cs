@@ -352,6 +352,7 @@ namespace Utility.GameSystem.LogicFramework.Internal
             // Must run after the result tree is set up, since Overflow depends on ResultRaw and
             // ResultOverride.
             AddSubComponents_MinMax(context);
+            AddSubComponents_Enable(context);
         }
 
         internal static void PropertyModel_Enum(PropertyModel.Context context)
