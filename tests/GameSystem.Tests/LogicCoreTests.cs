@@ -143,6 +143,23 @@ namespace GameSystem.Tests
             return (team, unit, item);
         }
 
+        // Runs the code and returns what it printed.
+        private static string Printed(Action run)
+        {
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                run();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
         [Fact]
         public void Init_LoadsSchemaFromDefinitions()
         {
@@ -224,25 +241,39 @@ namespace GameSystem.Tests
         }
 
         [Fact]
+        public void Despawn_WarnsOfTasksNeverCollected()
+        {
+            var (_, unit, _) = SpawnConnected();
+            var log = Printed(() =>
+            {
+                var action = unit.LocalAction("Heal").ActionOperation;
+                action.AddTask(Tasks.WaitTime(1));
+                action.Despawn();
+                var hit = unit.LocalEvent("OnHit").EventOperation;
+                hit.AddAction(unit.LocalAction("Heal").SetParams(1));
+                hit.ExecuteActions();
+                hit.Despawn();
+            });
+            Assert.Contains("Action contains unused task: TUnit::Heal", log);
+            Assert.Contains("Event contains unused task: TUnit::OnHit", log);
+        }
+
+        [Fact]
         public void DebugLog_PrintsQueryOperationTree()
         {
             var (_, unit, _) = SpawnConnected();
             var settingObject = LogicCenter.Setting.SettingObject;
-            var console = Console.Out;
-            var output = new StringWriter();
             settingObject.debugLog = settingObject.logQuery = true;
-            Console.SetOut(output);
+            string log;
             try
             {
-                unit.LocalQuery("Hp").Execute();
+                log = Printed(() => unit.LocalQuery("Hp").Execute());
             }
             finally
             {
-                Console.SetOut(console);
                 settingObject.debugLog = settingObject.logQuery = false;
             }
 
-            var log = output.ToString();
             Assert.Contains("Query: <b>TUnit::Hp@Result</b>", log);
             Assert.Contains("[E]<b>TItem</b>", log);
             Assert.Contains("[C]<b>Entity</b>", log);

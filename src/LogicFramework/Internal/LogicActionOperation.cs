@@ -37,10 +37,10 @@ namespace Utility.GameSystem.LogicFramework.Internal
 
         protected override void OnDespawn(PoolEventContext context)
         {
-            base.OnDespawn(context);
             // A warning fires when tasks were added but GetResultTask was never called, so their
             // result was never picked up.
             if (m_tasks.Count > 0 && m_resultTask == null) Debug.LogWarning("Action contains unused task: " + Key);
+            base.OnDespawn(context);
             m_tasks.Clear();
             m_resultTask = null;
         }

@@ -38,9 +38,9 @@ namespace Utility.GameSystem.LogicFramework.Internal
 
         protected override void OnDespawn(PoolEventContext context)
         {
-            base.OnDespawn(context);
             // The warning fires when tasks were gathered but GetResultTask was never called.
             if (m_tasks.Count > 0 && m_resultTask == null) Debug.LogWarning("Event contains unused task: " + Key);
+            base.OnDespawn(context);
             m_actions.Clear();
             m_tasks.Clear();
             m_resultTask = null;
