@@ -263,15 +263,16 @@ namespace GameSystem.Tests
         {
             var (_, unit, _) = SpawnConnected();
             var settingObject = LogicCenter.Setting.SettingObject;
-            settingObject.debugLog = settingObject.logQuery = true;
+            settingObject.debugLog = settingObject.logQuery = settingObject.logEvent = true;
             string log;
             try
             {
+                unit.LocalEvent("Custom").Execute();
                 log = Printed(() => unit.LocalQuery("Hp").Execute());
             }
             finally
             {
-                settingObject.debugLog = settingObject.logQuery = false;
+                settingObject.debugLog = settingObject.logQuery = settingObject.logEvent = false;
             }
 
             Assert.Contains("Query: <b>TUnit::Hp@Result</b>", log);
@@ -279,6 +280,8 @@ namespace GameSystem.Tests
             Assert.Contains("[C]<b>Entity</b>", log);
             Assert.Contains("Add <b>Max_Base</b>: 150", log);
             Assert.Contains("<b>Result</b>: 150 => 150", log);
+            // The event before, which added no task, writes nothing into the query's log.
+            Assert.DoesNotContain("Task count", log);
         }
 
         [Fact]

@@ -165,6 +165,7 @@ namespace Utility.GameSystem.LogicFramework.Internal
             {
                 Debug.Log(logic.GetText());
                 logic.Despawn();
+                operation.LogNode = null;
             }
         }
     }
