@@ -79,6 +79,17 @@ namespace GameSystem.Tests
         }
     }
 
+    // A knight whose events spread to the units it leads.
+    [LogicDefinition("EKnight", "骑士")]
+    public class EKnight : LogicGeneralObject<EKnight>
+    {
+        [RelationEnum]
+        public static class R
+        {
+            [Standard("骑士的", "随从", "EUnit", true)] public const string Followers = "Followers";
+        }
+    }
+
     public class ETable : LogicGeneralObject.LogicBaseComponent
     {
         public readonly LogicPropertyDataTable Data = new LogicPropertyDataTable();
@@ -222,12 +233,15 @@ namespace GameSystem.Tests
             var hero = Spawn(buff);
             var allies = new[] { SimplePools.Spawn<EPet>(), SimplePools.Spawn<EPet>() };
             foreach (var ally in allies) LogicUtility.Connect(hero.Id, ally.Id, EUnit.R.Allies);
+            // The event reaches the hero from a knight it follows.
+            var knight = SimplePools.Spawn<EKnight>();
+            LogicUtility.Connect(knight.Id, hero.Id, EKnight.R.Followers);
             var console = Console.Out;
             var output = new StringWriter();
             Console.SetOut(output);
             try
             {
-                hero.LocalEvent(EUnit.E.OnHit).SetParams(5).Execute();
+                knight.Event("EUnit::OnHit").SetParams(5).Execute();
             }
             finally
             {

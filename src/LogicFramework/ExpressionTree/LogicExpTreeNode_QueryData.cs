@@ -301,7 +301,7 @@ namespace Utility.GameSystem.LogicFramework.ExpressionTree
             var actionNode = (ActionNode) GetChild(0);
             // The pooled list is returned when the using scope ends, after the loop.
             using var list = Buffers.SpawnList<Guid>();
-            setting.targetSetting.GetTargetEntityId(effectorContext.InvokerId, dataTable, list);
+            setting.targetSetting.GetTargetEntityId(effectorContext.EntityId, dataTable, list);
             for (int i = 0, count = list.Count; i < count; i++)
             {
                 var entityId = list[i];
