@@ -182,6 +182,10 @@ namespace GameSystem.Tests
             hero.LocalEvent(EUnit.E.OnHit).SetParams(5).Execute();
             Assert.Equal(10, partner.Healed);
             Assert.Equal(0, hero.Healed);
+            // Without a partner the tree queues no action.
+            var alone = Spawn();
+            alone.Buff.SetSetting("Buff");
+            alone.LocalEvent(EUnit.E.OnHit).SetParams(5).Execute();
         }
 
         [Fact]

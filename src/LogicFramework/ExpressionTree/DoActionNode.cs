@@ -86,8 +86,12 @@ namespace Utility.GameSystem.LogicFramework.ExpressionTree
                 {
                     var entityId = targetSetting.GetTargetEntityId(effectorContext.EntityId, dataTable, null);
                     var target = LogicCenter.GetEntity(entityId, false);
-                    // Actions are only queued on the event context, not run here.
-                    onEventContext.AddAction(LogicCenter.Action(target, setting.actionKey).SetParams(dataList));
+                    // Actions are only queued on the event context, not run here; a missing target
+                    // queues none.
+                    if (target != null)
+                    {
+                        onEventContext.AddAction(LogicCenter.Action(target, setting.actionKey).SetParams(dataList));
+                    }
                 }
             }
         }
