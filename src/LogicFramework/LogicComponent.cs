@@ -138,6 +138,16 @@ namespace Utility.GameSystem.LogicFramework
         bool ILogicComponent.OnAction  (OnActionContext   context) => OnAction(context);
 
         /// <summary>
+        /// The entity collects its logic components once, so a new setting has them collected
+        /// again.
+        /// </summary>
+        public new void SetSetting(Setting setting)
+        {
+            base.SetSetting(setting);
+            LogicCenterInternal.EntityGraph.GetNode<LogicEntityGraphNode>(Obj.Id)?.SetComponentsDirty();
+        }
+
+        /// <summary>
         /// The attached setting is exposed as the "Setting" component only when it implements
         /// ILogicComponent.
         /// </summary>

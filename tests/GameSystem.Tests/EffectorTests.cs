@@ -270,7 +270,11 @@ namespace GameSystem.Tests
             buff.stats = (LogicPropertyDataTableSettingObject)((ICloneable)stats).Clone();
 
             // Base 50 + 10 + 5, times 2.
-            Assert.Equal(130, Spawn(buff).LocalQuery(EUnit.P.Hp).ExecuteAsDouble());
+            var unit = Spawn(buff);
+            Assert.Equal(130, unit.LocalQuery(EUnit.P.Hp).ExecuteAsDouble());
+            // A buff swapped in answers in its place.
+            unit.Buff.SetSetting(ScriptableObject.CreateInstance<EBuffObject>().GetSetting());
+            Assert.Equal(50, unit.LocalQuery(EUnit.P.Hp).ExecuteAsDouble());
         }
 
         [Fact]
