@@ -79,6 +79,17 @@ namespace GameSystem.Tests
         }
     }
 
+    // A knight whose events spread to the units it leads.
+    [LogicDefinition("EKnight", "骑士")]
+    public class EKnight : LogicGeneralObject<EKnight>
+    {
+        [RelationEnum]
+        public static class R
+        {
+            [Standard("骑士的", "随从", "EUnit", true)] public const string Followers = "Followers";
+        }
+    }
+
     public class ETable : LogicGeneralObject.LogicBaseComponent
     {
         public readonly LogicPropertyDataTable Data = new LogicPropertyDataTable();
@@ -171,6 +182,10 @@ namespace GameSystem.Tests
             hero.LocalEvent(EUnit.E.OnHit).SetParams(5).Execute();
             Assert.Equal(10, partner.Healed);
             Assert.Equal(0, hero.Healed);
+            // Without a partner the tree queues no action.
+            var alone = Spawn();
+            alone.Buff.SetSetting("Buff");
+            alone.LocalEvent(EUnit.E.OnHit).SetParams(5).Execute();
         }
 
         [Fact]
@@ -222,12 +237,15 @@ namespace GameSystem.Tests
             var hero = Spawn(buff);
             var allies = new[] { SimplePools.Spawn<EPet>(), SimplePools.Spawn<EPet>() };
             foreach (var ally in allies) LogicUtility.Connect(hero.Id, ally.Id, EUnit.R.Allies);
+            // The event reaches the hero from a knight it follows.
+            var knight = SimplePools.Spawn<EKnight>();
+            LogicUtility.Connect(knight.Id, hero.Id, EKnight.R.Followers);
             var console = Console.Out;
             var output = new StringWriter();
             Console.SetOut(output);
             try
             {
-                hero.LocalEvent(EUnit.E.OnHit).SetParams(5).Execute();
+                knight.Event("EUnit::OnHit").SetParams(5).Execute();
             }
             finally
             {
@@ -252,7 +270,11 @@ namespace GameSystem.Tests
             buff.stats = (LogicPropertyDataTableSettingObject)((ICloneable)stats).Clone();
 
             // Base 50 + 10 + 5, times 2.
-            Assert.Equal(130, Spawn(buff).LocalQuery(EUnit.P.Hp).ExecuteAsDouble());
+            var unit = Spawn(buff);
+            Assert.Equal(130, unit.LocalQuery(EUnit.P.Hp).ExecuteAsDouble());
+            // A buff swapped in answers in its place.
+            unit.Buff.SetSetting(ScriptableObject.CreateInstance<EBuffObject>().GetSetting());
+            Assert.Equal(50, unit.LocalQuery(EUnit.P.Hp).ExecuteAsDouble());
         }
 
         [Fact]

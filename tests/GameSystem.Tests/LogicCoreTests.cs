@@ -40,7 +40,7 @@ namespace GameSystem.Tests
         [PropertyEnum]
         public static class P
         {
-            [NumberComplex("生命", true, 100, false, true)] public const string Hp = "Hp";
+            [NumberComplex("生命", true, 100, false, true), CanDisable(true)] public const string Hp = "Hp";
             [Number("攻击"), Param_Number(0, "倍数")] public const string Atk = "Atk";
             [NumberStandard("速度", true, 5)] public const string Speed = "Speed";
             [Enum("阵营", typeof(TSide), TSide.Blue)] public const string Side = "Side";
@@ -143,6 +143,23 @@ namespace GameSystem.Tests
             return (team, unit, item);
         }
 
+        // Runs the code and returns what it printed.
+        private static string Printed(Action run)
+        {
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                run();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
         [Fact]
         public void Init_LoadsSchemaFromDefinitions()
         {
@@ -199,6 +216,7 @@ namespace GameSystem.Tests
             // Base 100 + 20, times 1.5, plus 10 is 190, held to the item's Max of 150.
             Assert.Equal(150, unit.LocalQuery("Hp").ExecuteAsDouble());
             Assert.Equal(40, unit.Query("TUnit", "Hp", "Overflow").ExecuteAsDouble());
+            Assert.True(unit.Query("TUnit", "Hp", "Enabled").Execute().AsBool());
             Assert.Equal(120, unit.LocalQuery("Hp").AddFilter(t => !(t.Item2 is TItem)).ExecuteAsDouble());
             Assert.Equal(30, unit.LocalQuery("Atk").SetParams(3).ExecuteAsDouble());
             unit.AddComponent(new TAtkBonus());
@@ -223,30 +241,47 @@ namespace GameSystem.Tests
         }
 
         [Fact]
+        public void Despawn_WarnsOfTasksNeverCollected()
+        {
+            var (_, unit, _) = SpawnConnected();
+            var log = Printed(() =>
+            {
+                var action = unit.LocalAction("Heal").ActionOperation;
+                action.AddTask(Tasks.WaitTime(1));
+                action.Despawn();
+                var hit = unit.LocalEvent("OnHit").EventOperation;
+                hit.AddAction(unit.LocalAction("Heal").SetParams(1));
+                hit.ExecuteActions();
+                hit.Despawn();
+            });
+            Assert.Contains("Action contains unused task: TUnit::Heal", log);
+            Assert.Contains("Event contains unused task: TUnit::OnHit", log);
+        }
+
+        [Fact]
         public void DebugLog_PrintsQueryOperationTree()
         {
             var (_, unit, _) = SpawnConnected();
             var settingObject = LogicCenter.Setting.SettingObject;
-            var console = Console.Out;
-            var output = new StringWriter();
-            settingObject.debugLog = settingObject.logQuery = true;
-            Console.SetOut(output);
+            settingObject.debugLog = settingObject.logQuery = settingObject.logEvent = true;
+            string log;
             try
             {
-                unit.LocalQuery("Hp").Execute();
+                unit.LocalEvent("Custom").Execute();
+                log = Printed(() => unit.LocalQuery("Hp").Execute());
             }
             finally
             {
-                Console.SetOut(console);
-                settingObject.debugLog = settingObject.logQuery = false;
+                settingObject.debugLog = settingObject.logQuery = settingObject.logEvent = false;
             }
 
-            var log = output.ToString();
             Assert.Contains("Query: <b>TUnit::Hp@Result</b>", log);
             Assert.Contains("[E]<b>TItem</b>", log);
             Assert.Contains("[C]<b>Entity</b>", log);
             Assert.Contains("Add <b>Max_Base</b>: 150", log);
             Assert.Contains("<b>Result</b>: 150 => 150", log);
+            // The event before, which added no task, writes nothing into the query's log.
+            Assert.DoesNotContain("Task count", log);
         }
 
         [Fact]
