@@ -1,10 +1,8 @@
-// Stand-in for UnityEngine.ISerializationCallbackReceiver (Unity engine host): hooks around serialization.
+// Stand-in for UnityEngine.ISerializationCallbackReceiver (Unity engine host): the hook after deserialization.
 namespace UnityEngine
 {
     public interface ISerializationCallbackReceiver
     {
-        void OnBeforeSerialize();
-
         void OnAfterDeserialize();
     }
 }

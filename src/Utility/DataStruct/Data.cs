@@ -24,7 +24,6 @@ namespace Utility.DataStruct
             Text,
             // Strings and setting keys are texts.
             Object = Text,
-            String = Text,
             Enum,
             Guid,
             GuidArray,

@@ -10,13 +10,10 @@ namespace Utility.DataSystem
 
         public DataCapsule(string name, T initial)
         {
-            Name = name;
             m_initial = initial;
             Value = initial;
             Port = new DataPort<T>(this);
         }
-
-        public string Name { get; }
 
         public T Value { get; set; }
 

@@ -5,8 +5,8 @@ using System.Reflection;
 namespace Utility.ExpressionTree
 {
     /// <summary>
-    /// Names a node type by its key, with the show name an editor lists it by and the type of the
-    /// parameter object its Init takes, if any.
+    /// Names a node type by its key and the type of the parameter object its Init takes, if any;
+    /// the show name is for an editor's list.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class ExpTreeNodeAttribute : Attribute
@@ -14,13 +14,11 @@ namespace Utility.ExpressionTree
         private static Dictionary<string, Type> m_nodeTypes;
 
         public string Key { get; }
-        public string ShowName { get; }
         public Type ParamType { get; }
 
         public ExpTreeNodeAttribute(string key, string showName, Type paramType = null)
         {
             Key = key;
-            ShowName = showName;
             ParamType = paramType;
         }
 

@@ -86,11 +86,6 @@ namespace Utility.GeneralObject
             OnAddComponent(component);
         }
 
-        public void RemoveComponent(IComponent component)
-        {
-            if (m_components.Remove(component)) OnRemoveComponent(component);
-        }
-
         protected virtual void OnAddComponent(IComponent component)
         {
         }

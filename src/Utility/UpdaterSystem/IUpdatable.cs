@@ -10,7 +10,7 @@ namespace Utility.UpdaterSystem
         float TimeScale { get; }
 
         /// <summary>
-        /// The target's own clock, advanced by each step; null when it keeps none.
+        /// The target's own clock; null when it keeps none.
         /// </summary>
         TimeData TimeData { get; }
 

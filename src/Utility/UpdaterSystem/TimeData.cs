@@ -1,10 +1,9 @@
 namespace Utility.UpdaterSystem
 {
     /// <summary>
-    /// A clock: the time passed in the steps so far.
+    /// A target's clock.
     /// </summary>
     public class TimeData
     {
-        public float Time { get; set; }
     }
 }

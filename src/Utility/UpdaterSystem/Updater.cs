@@ -17,7 +17,6 @@ namespace Utility.UpdaterSystem
         public void Update(float dt)
         {
             m_dt = dt;
-            TimeData.Time += dt;
         }
 
         public void UpdateTarget(IUpdatable target)
@@ -26,11 +25,10 @@ namespace Utility.UpdaterSystem
         }
 
         /// <summary>
-        /// Starts the clock again, and every target gets OnStart again on its next step.
+        /// Every target gets OnStart again on its next step.
         /// </summary>
         public void ResetTime()
         {
-            TimeData.Time = 0;
             m_dt = 0;
             m_started.Clear();
         }
@@ -41,7 +39,6 @@ namespace Utility.UpdaterSystem
             if (m_started.Add(target)) target.OnStart(context);
             if (!target.KeepUpdate) return;
 
-            if (target.TimeData != null) target.TimeData.Time += dt;
             target.OnUpdate(context);
         }
     }
