@@ -19,6 +19,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => enabled && this;
+        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 }

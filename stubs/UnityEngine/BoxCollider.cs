@@ -1,12 +1,11 @@
-// Stand-in for UnityEngine.BoxCollider (Unity engine host): a box of center and size in its
-// transform's space.
+// Stand-in for UnityEngine.BoxCollider (Unity engine host): a box of a size, centred on its
+// transform.
 using System;
 
 namespace UnityEngine
 {
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
 
         internal override bool Raycast(Vector3 origin, Vector3 direction, out float distance)
@@ -15,7 +14,7 @@ namespace UnityEngine
             // multiples of direction.
             var inverse = Quaternion.Inverse(transform.rotation);
             var scale = transform.lossyScale;
-            var o = Divide(inverse * (origin - transform.position), scale) - center;
+            var o = Divide(inverse * (origin - transform.position), scale);
             var d = Divide(inverse * direction, scale);
             float near = 0, far = float.PositiveInfinity;
             distance = 0;

@@ -20,20 +20,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-
-        internal override void OnDestroyObject()
-        {
-            if (this is MonoBehaviour behaviour)
-            {
-                if (behaviour.enabled) behaviour.Invoke("OnDisable");
-                behaviour.Invoke("OnDestroy");
-            }
-
-            gameObject.m_components.Remove(this);
-            base.OnDestroyObject();
-        }
     }
 }

@@ -11,9 +11,8 @@ namespace UnityEngine
         /// </summary>
         public static void Step(float deltaTime)
         {
-            Time.deltaTime = Time.unscaledDeltaTime = Time.fixedUnscaledDeltaTime = deltaTime;
+            Time.deltaTime = Time.fixedUnscaledDeltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.frameCount++;
 
             foreach (var message in new[] { "Start", "Update", "LateUpdate", "FixedUpdate" })
             {

@@ -57,15 +57,6 @@ namespace UnityEngine
                 .SelectMany(t => t.gameObject.m_components.OfType<T>()).ToArray();
         }
 
-        internal override void OnDestroyObject()
-        {
-            foreach (var child in transform.m_children.ToArray()) child.gameObject.OnDestroyObject();
-            foreach (var component in m_components.ToArray()) component.OnDestroyObject();
-            transform.parent = null;
-            m_live.Remove(this);
-            base.OnDestroyObject();
-        }
-
         public bool activeSelf { get; private set; } = true;
 
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);

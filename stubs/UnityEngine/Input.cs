@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input (Unity engine host): a key, axis and wheel state that the host or
-// a test sets; keys pressed with Press count as down for the next frame only.
+// a test sets; keys held with SetKey count as down for the next frame only.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.MonoBehaviour (Unity engine host): runs the message methods (Awake,
-// OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy) that a script declares.
+// OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable) that a script declares.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

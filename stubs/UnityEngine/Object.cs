@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Object (Unity engine host): the base of assets and scene objects, with a
-// name; a destroyed object compares equal to null, and Instantiate clones scene objects.
+// name; it is true when not null, and Instantiate clones scene objects.
 namespace UnityEngine
 {
     public class Object
@@ -7,22 +7,10 @@ namespace UnityEngine
         // Serialized so that an asset written inline in another keeps its name.
         [SerializeField] private string m_Name;
 
-        internal bool m_destroyed;
-
         public virtual string name
         {
             get => m_Name;
             set => m_Name = value;
-        }
-
-        public static void Destroy(Object obj)
-        {
-            if (obj) obj.OnDestroyObject();
-        }
-
-        internal virtual void OnDestroyObject()
-        {
-            m_destroyed = true;
         }
 
         /// <summary>
@@ -34,19 +22,8 @@ namespace UnityEngine
             return (T)SceneCloner.Clone(original);
         }
 
-        public static implicit operator bool(Object obj) => !ReferenceEquals(obj, null) && !obj.m_destroyed;
+        public static implicit operator bool(Object obj) => !ReferenceEquals(obj, null);
 
-        public static bool operator ==(Object a, Object b)
-        {
-            bool aAlive = a, bAlive = b;
-            if (!aAlive || !bAlive) return aAlive == bAlive;
-            return ReferenceEquals(a, b);
-        }
-
-        public static bool operator !=(Object a, Object b) => !(a == b);
-
-        public override bool Equals(object other) => other is Object o ? this == o : other == null && !this;
-        public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
     }
 }

@@ -33,8 +33,6 @@ namespace UnityEngine
             rotation = worldRotation;
         }
 
-        public Transform Find(string childName) => m_children.Find(c => c.name == childName);
-
         public Vector3 lossyScale => m_parent == null ? localScale : Scale(m_parent.lossyScale, localScale);
 
         public Vector3 position

@@ -43,7 +43,7 @@ namespace GameSystem.Tests
             Assert.Same(group, player.GetComponent<AudioSource>().outputAudioMixerGroup);
 
             Assert.True(player.Play(music, 0, fade));
-            var source = player.GetComponents<AudioSource>()[1];
+            var source = player.gameObject.GetComponents<AudioSource>()[1];
             Frame.Step(0.25f);
             Assert.Equal((MusicStates.Playing, 0.4f, group), (player.GetState(music), source.volume, source.outputAudioMixerGroup));
             Frame.Step(0.25f);

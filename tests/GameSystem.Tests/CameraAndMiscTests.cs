@@ -44,7 +44,7 @@ namespace GameSystem.Tests
                 Assert.Equal(pitch, camera.localEulerAngles.x, 1);
             }
 
-            Input.mouseScrollDelta = Vector2.zero;
+            Input.mouseScrollDelta = default;
         }
 
         [Fact]
@@ -70,7 +70,7 @@ namespace GameSystem.Tests
             Near(Vector3.right, around.transform.up);
             Near(Vector3.right, atCamera.transform.forward);
             Near(Vector3.right, aroundCamera.transform.up);
-            Near(-Vector3.up, special.transform.up);
+            Near(new Vector3(0, -1, 0), special.transform.up);
         }
 
         [Fact]

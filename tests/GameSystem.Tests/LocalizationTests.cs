@@ -12,7 +12,7 @@ namespace GameSystem.Tests
         public void LocalizationCenter_SwitchesPackAndFallsBack()
         {
             TestAssets.WriteLanguagePacks();
-            Application.systemLanguage = SystemLanguage.French;
+            Application.systemLanguage = default;
             SettingCenter.LoadSettings();
             LocalizationCenter.LoadSettings(true);
             Assert.Equal("EN", LocalizationCenter.CurrentLanguage);

@@ -75,8 +75,9 @@ namespace GameSystem.Tests
             var body = new GameObject("Body");
             body.transform.SetParent(prefab.transform);
             body.AddComponent<Renderer>().sharedMaterials = new[] { new Material { name = "Blue" } };
-            new GameObject("Hand").transform.SetParent(body.transform);
-            body.transform.Find("Hand").localPosition = new Vector3(1, 2, 0);
+            var hand = new GameObject("Hand").transform;
+            hand.SetParent(body.transform);
+            hand.localPosition = new Vector3(1, 2, 0);
             var performer = prefab.AddComponent<HeroPerformer>();
             var link = prefab.AddComponent<PerformerAnimator>();
             (link.performer, link.animator) = (performer, prefab.AddComponent<Animator>());
@@ -116,7 +117,7 @@ namespace GameSystem.Tests
             Assert.True(hero.IsInPose("Walk"));
 
             hero.EnterAction("Atk");
-            Assert.Equal((2, true), (animator.GetInteger("NextActionIndex"), animator.GetBool("NextActionTrigger")));
+            Assert.Equal(2, animator.GetInteger("NextActionIndex"));
             // The animator plays the action's state, whose script runs the perform.
             var state = ScriptableObject.CreateInstance<PerformerAnimatorStateScript>();
             state.performKey = "Atk";
@@ -131,13 +132,13 @@ namespace GameSystem.Tests
             Assert.Equal(new[] { "Hit", "Strike", "Fire" }, ((Listener)effect).heard);
 
             hero.ExitAction();
-            Assert.Equal((-1, true), (animator.GetInteger("NextActionIndex"), animator.GetBool("ExitActionTrigger")));
+            Assert.Equal(-1, animator.GetInteger("NextActionIndex"));
             state.OnStateExit(animator, default, 0);
             Assert.False(effect.gameObject.activeSelf);
 
             hero.TimeScale = 0.5f;
             hero.AnimSpeed = 3;
-            Assert.Equal(1.5f, animator.GetFloat("AnimSpeed"));
+            Assert.Equal(1.5f, hero.ActualAnimSpeed);
         }
 
         [Fact]

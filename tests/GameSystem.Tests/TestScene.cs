@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace GameSystem.Tests
 {
     /// <summary>
-    /// The GameObjects of one test, destroyed at its end so that later frames do not step them.
+    /// The GameObjects of one test, turned off at its end so that later frames do not step them.
     /// </summary>
     internal sealed class TestScene : IDisposable
     {
@@ -29,7 +28,7 @@ namespace GameSystem.Tests
 
         public void Dispose()
         {
-            foreach (var gameObject in m_objects) Object.Destroy(gameObject);
+            foreach (var gameObject in m_objects) gameObject.SetActive(false);
         }
 
         public static void Near(Vector3 expected, Vector3 actual)
