@@ -24,7 +24,9 @@ namespace Host
             LocalizationCenter.SetLanguage(SystemLanguage.English);
             Console.WriteLine($"Title ({LocalizationCenter.CurrentLanguage}): {LocalizationCenter.GetText("UI", "Title", "start")}");
             LocalizationCenter.SetLanguage(SystemLanguage.ChineseSimplified);
-            Console.WriteLine($"Title ({LocalizationCenter.CurrentLanguage}): {LocalizationCenter.GetText("UI", "Title", "start")}, {LocalizationCenter.GetText("UI", "Title", "quit")}");
+            Console.WriteLine($"Title ({LocalizationCenter.CurrentLanguage}): " +
+                              $"{LocalizationCenter.GetText("UI", "Title", "start")}, " +
+                              LocalizationCenter.GetText("UI", "Title", "quit"));
 
             var atlas = new SquareAdjacencyTilingAtlasSettingObject<string>();
             foreach (var pattern in atlas.patternList) pattern.tileGroup.AddTile("tile" + pattern.patternId);
@@ -61,7 +63,9 @@ namespace Host
             Input.SetKey(KeyCode.F, true);
             Frame.Step(0.1f, 10);
 
-            Console.WriteLine($"Sfx: {sfxPlayer.GetComponent<AudioSource>().PlayedOneShots.Count} one-shot; music {musicPlayer.GetState(music.GetSetting())} at {musicPlayer.GetPerformTime(music.GetSetting()):F1} s");
+            Console.WriteLine($"Sfx: {sfxPlayer.GetComponent<AudioSource>().PlayedOneShots.Count} one-shot; " +
+                              $"music {musicPlayer.GetState(music.GetSetting())} " +
+                              $"at {musicPlayer.GetPerformTime(music.GetSetting()):F1} s");
             Console.WriteLine($"Camera at {camera.transform.position}, marker faces {marker.transform.forward}");
             Console.WriteLine($"Smoke start speed x{particle.main.startSpeedMultiplier} from its scale");
         }

@@ -87,7 +87,10 @@ namespace Utility.GameSystem.PerformerSystem
         {
             OnTimePoint(perform, timePoint);
             // Spawned objects hear the performer's time points, as they hear its events.
-            foreach (var objRef in m_vfxCollection) ((IPerformObjectInternal)objRef.Obj)?.OnPerformerTimePoint(perform, timePoint);
+            foreach (var objRef in m_vfxCollection)
+            {
+                ((IPerformObjectInternal)objRef.Obj)?.OnPerformerTimePoint(perform, timePoint);
+            }
         }
 
         void IPerformerInternal.PlaySFX(PerformSFXSetting sfx) => PlaySFX(sfx);
@@ -864,7 +867,10 @@ namespace Utility.GameSystem.PerformerSystem
             {
                 if (state.IsActive)((IPerformInternal)state).OnEvent(eventKey);
             }
-            foreach (var objRef in m_vfxCollection) ((IPerformObjectInternal)objRef.Obj)?.OnPerformerEvent(eventKey);
+            foreach (var objRef in m_vfxCollection)
+            {
+                ((IPerformObjectInternal)objRef.Obj)?.OnPerformerEvent(eventKey);
+            }
             OnEvent(eventKey);
         }
 

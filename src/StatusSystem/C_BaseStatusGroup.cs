@@ -59,13 +59,11 @@ namespace Utility.GameSystem.StatusSystem
             // The list stays sorted by Setting.Order. Only when the new item's order is lower than
             // the previous last item does a full sort run, so adds in ascending order stay O(1).
             if (statusList.Count > 1 &&
-                ((BaseStatusSetting) statusList[statusList.Count - 2].SettingLogic.Setting).Order >
-                ((BaseStatusSetting) status.SettingLogic.Setting).Order)
+                ((BaseStatusSetting) statusList[statusList.Count - 2].SettingLogic.Setting).Order > ((BaseStatusSetting) status.SettingLogic.Setting).Order)
             {
                 // List.Sort is not stable, so statuses with equal Order may change relative
                 // position whenever this sort runs.
-                statusList.Sort((a, b) => ((BaseStatusSetting) a.SettingLogic.Setting).Order
-                    .CompareTo(((BaseStatusSetting) b.SettingLogic.Setting).Order));
+                statusList.Sort((a, b) => ((BaseStatusSetting) a.SettingLogic.Setting).Order.CompareTo(((BaseStatusSetting) b.SettingLogic.Setting).Order));
             }
 
             OnAddStatus(status);
@@ -159,8 +157,7 @@ namespace Utility.GameSystem.StatusSystem
             // AdvanceMerge first looks for a status with the same key and the same source. Only if
             // none exists does it fall back to any status with the same key, and only if neither
             // exists is the new status added on its own.
-            if (((BaseStatusSetting) newStatus.SettingLogic.Setting).StatusMergeType ==
-                BaseStatusSetting.StatusMergeTypes.AdvanceMerge)
+            if (((BaseStatusSetting) newStatus.SettingLogic.Setting).StatusMergeType == BaseStatusSetting.StatusMergeTypes.AdvanceMerge)
             {
                 var sameKeySourceIdGroup = statuses.GroupByKeySourceId[(key, sourceId)];
                 if (sameKeySourceIdGroup.Count != 0)

@@ -269,8 +269,14 @@ namespace Utility.GameSystem.UnlockSystem
             Unlocked = true;
             if (action)
             {
-                if (Collection != null) Collection.OnUnlock(this);
-                else base.Collection.OnUnlock(this);
+                if (Collection != null)
+                {
+                    Collection.OnUnlock(this);
+                }
+                else
+                {
+                    base.Collection.OnUnlock(this);
+                }
             }
         }
         public override void ForceLock(bool action = true)
@@ -281,8 +287,14 @@ namespace Utility.GameSystem.UnlockSystem
             Unlocked = false;
             if (action)
             {
-                if (Collection != null) Collection.OnLock(this);
-                else base.Collection.OnLock(this);
+                if (Collection != null)
+                {
+                    Collection.OnLock(this);
+                }
+                else
+                {
+                    base.Collection.OnLock(this);
+                }
             }
         }
         

@@ -45,7 +45,7 @@ namespace Utility.GameSystem.UnlockSystem.Logic
 
 
         /// <summary>
-        /// Each spawn fills the collection anew, as nothing else calls Init.
+        /// Each spawn fills the collection anew from the settings.
         /// </summary>
         protected override void OnSpawn(PoolEventContext context)
         {
