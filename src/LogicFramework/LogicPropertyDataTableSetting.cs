@@ -44,12 +44,12 @@ namespace Utility.GameSystem.LogicFramework
             public void Set(string componentName, Data data)
             {
                 // The lookup passes false, so an unregistered property or component is not created
-                // here; the result is used without a null check.
+                // here; its data is stored unchecked, and Merge drops it later.
                 var setting = LogicSettingCenter.GetPropertyComponent(property, componentName, false);
 
-                var targetDataType = setting.DataType;
+                var targetDataType = setting?.DataType;
 
-                if(!data.IsNull && data.DataType != targetDataType)
+                if(targetDataType != null && !data.IsNull && data.DataType != targetDataType)
                 {
                     throw new Exception(string.Format(
                         "DataType mismatched, required [{0}] but is [{1}]", 
@@ -83,13 +83,14 @@ namespace Utility.GameSystem.LogicFramework
             public void RemoveInvalid()
             {
                 // Iterating backwards lets RemoveAt run without skipping the element that shifts
-                // into the removed slot.
+                // into the removed slot. Of a component listed twice, the last valid entry stays.
                 for (int i = list.Count - 1; i >= 0; i--)
                 {
                     var pair = list[i];
                     bool invalid =
                         pair.component.IsNullOrWhiteSpace() ||
-                        pair.data.IsNull;
+                        pair.data.IsNull ||
+                        list.FindIndex(i + 1, (p) => p.component == pair.component) >= 0;
 
                     if(invalid)
                     {
@@ -295,9 +296,8 @@ namespace Utility.GameSystem.LogicFramework
         #endregion
         #region METHODS
         /// <summary>
-        /// Invalid entries are removed before the dictionaries are built. A duplicated component
-        /// name within a property would make ToDictionary throw, and duplicated property names
-        /// would fail the outer build if the helper rejects them.
+        /// Invalid and repeated component entries are removed before the dictionaries are built.
+        /// Duplicated property names would fail the outer build if the helper rejects them.
         /// </summary>
         protected override void OnInit()
         {

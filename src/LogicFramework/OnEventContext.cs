@@ -6,8 +6,7 @@ using UnityEngine;
 namespace Utility.GameSystem.LogicFramework
 {
     /// <summary>
-    /// Read-only view of an event operation for one component. Unlike the other contexts,
-    /// CurrentComponent is always null.
+    /// Read-only view of an event operation for one component, the one handling it.
     /// </summary>
     public readonly struct OnEventContext
     {
@@ -36,8 +35,6 @@ namespace Utility.GameSystem.LogicFramework
             // The cast throws if the operation is not a LogicEventOperation.
             this.Operation = (LogicEventOperation)operation;
             this.LogNode = logNode;
-            // This overrides the assignment above, so CurrentComponent is always null here.
-            this.CurrentComponent = null;
         }
 
         public void AddAction(ActionContext action)

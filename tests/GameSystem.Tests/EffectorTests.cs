@@ -186,6 +186,16 @@ namespace GameSystem.Tests
             var alone = Spawn();
             alone.Buff.SetSetting("Buff");
             alone.LocalEvent(EUnit.E.OnHit).SetParams(5).Execute();
+            // Nor with a relation that no category defines.
+            var onEvent = new OnEventSetting { eventKey = "EUnit::OnHit" };
+            onEvent.expressionTree.Root.children.Clear();
+            Heal(onEvent.expressionTree.Root, SelectTargetSetting.Types.Relation, "1");
+            ((DoActionNode.Setting)onEvent.expressionTree.Root.children[0].param).targetSetting.relationKey = "EUnit::Nope";
+            var lost = ScriptableObject.CreateInstance<EBuffObject>();
+            lost.effector.onEventSettings.Add(onEvent);
+            var stray = Spawn(lost);
+            stray.LocalEvent(EUnit.E.OnHit).SetParams(5).Execute();
+            Assert.Equal(0, stray.Healed);
         }
 
         [Fact]
@@ -354,6 +364,9 @@ namespace GameSystem.Tests
             Assert.Equal(6, stats.GetPropertyComponent("EUnit::Hp", "Base").AsDouble());
             Assert.False(other.IsValid());
             Assert.Single(other.GetSetting(true).PropertyDataDict);
+            // A component listed twice keeps its last entry.
+            other.dataList[0].list.Add(new LogicPropertyDataTableSettingObject.ComponentDataPair("Base", 4));
+            Assert.Equal(4, other.GetSetting(true).PropertyDataDict["EUnit::Hp"]["Base"].AsDouble());
         }
     }
 }

@@ -45,6 +45,7 @@ namespace GameSystem.Tests
             [NumberStandard("速度", true, 5)] public const string Speed = "Speed";
             [Enum("阵营", typeof(TSide), TSide.Blue)] public const string Side = "Side";
             [Bool("存活", true)] public const string Alive = "Alive";
+            [Number("护甲"), Min(0), Max(10)] public const string Armor = "Armor";
         }
 
         [RelationEnum]
@@ -97,6 +98,7 @@ namespace GameSystem.Tests
     {
         [Component] public C_BaseEntityRefs Refs { get; } = new C_BaseEntityRefs();
         public double Hits;
+        public ILogicComponent EventComponent;
 
         protected override bool OnQuery(OnQueryContext context)
         {
@@ -112,6 +114,7 @@ namespace GameSystem.Tests
         {
             if (context.Key != "TUnit::OnHit") return false;
             Hits += context.Parameters[0].AsDouble();
+            EventComponent = context.CurrentComponent;
             context.AddAction(context.InvokerEntity.Action("TUnit::Heal").SetParams(5));
             return true;
         }
@@ -169,6 +172,10 @@ namespace GameSystem.Tests
             Assert.Equal(Data.Types.Enum, LogicSettingCenter.GetPropertyComponent("TUnit::Side", "Result").DataType);
             Assert.Equal(Data.Types.Bool, LogicSettingCenter.GetPropertyComponent("TUnit::Alive", "Base").DataType);
             Assert.Equal("单位/生命", LogicSettingCenter.GetProperty("TUnit::Hp").ShowName);
+            // Min and Max on one field keep both limits.
+            var armor = LogicSettingCenter.GetPropertyComponent("TUnit::Armor", "Result");
+            Assert.Equal(0, armor.ProcessNumber(-5).AsDouble());
+            Assert.Equal(10, armor.ProcessNumber(15).AsDouble());
 
             var items = LogicSettingCenter.GetRelation("TUnit::Items");
             Assert.Equal("TItem::!TUnit::Items", items.Backward.Key);
@@ -233,6 +240,7 @@ namespace GameSystem.Tests
             var (_, unit, item) = SpawnConnected();
             var task = unit.LocalEvent("OnHit").SetParams(7).Execute();
             Assert.Equal(7, item.Hits);
+            Assert.Same(item, item.EventComponent);
             Assert.Equal(5, unit.Healed);
             Assert.NotNull(task);
 

@@ -48,7 +48,7 @@ namespace Utility.GameSystem.LogicFramework.Definition
     public class RangeAttribute : PropertyModelOptionAttribute
     {
         /// <summary>
-        /// A null limit means that side is not set. Process still writes both limits.
+        /// A null limit means that side is not set, and Process leaves it as it is.
         /// </summary>
         protected double? min, max;
 
@@ -59,13 +59,13 @@ namespace Utility.GameSystem.LogicFramework.Definition
         }
 
         /// <summary>
-        /// Both limits are assigned, so a later MinAttribute would clear a max set earlier to null,
-        /// and a later MaxAttribute would clear an earlier min.
+        /// Only the limits set here are written, so a MinAttribute and a MaxAttribute on one field
+        /// keep both limits.
         /// </summary>
         public override PropertyModelParam Process(PropertyModelParam param)
         {
-            param.min = min;
-            param.max = max;
+            if (min != null) param.min = min;
+            if (max != null) param.max = max;
             return param;
         }
     }
@@ -77,7 +77,7 @@ namespace Utility.GameSystem.LogicFramework.Definition
     public class MinAttribute : RangeAttribute
     {
         /// <summary>
-        /// Passes null for max, so Process clears any upper limit.
+        /// Passes null for max, so Process leaves any upper limit.
         /// </summary>
         public MinAttribute(object min) : base(min, null)
         {
@@ -91,7 +91,7 @@ namespace Utility.GameSystem.LogicFramework.Definition
     public class MaxAttribute : RangeAttribute
     {
         /// <summary>
-        /// Passes null for min, so Process clears any lower limit.
+        /// Passes null for min, so Process leaves any lower limit.
         /// </summary>
         public MaxAttribute(object max) : base(null, max)
         {

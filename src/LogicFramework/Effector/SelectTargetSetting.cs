@@ -97,19 +97,27 @@ namespace Utility.GameSystem.LogicFramework.Effector
             switch (type)
             {
                 case Types.Self:
+                    // Also added to list so the self target works in loops.
+                    list?.Add(entityId);
                     return entityId;
                 case Types.Relation:
-                    // Unlike IsGroup, a missing relation here is dereferenced without a null
-                    // check.
+                    // As in IsGroup, a missing relation selects no target.
                     var relationSetting = LogicSettingCenter.GetRelation(relationKey, false);
+                    if (relationSetting == null)
+                    {
+                        return default;
+                    }
+
                     if (relationSetting.IsGroup)
                     {
                         LogicCenterInternal.GetEntityGroup(entityId, relationSetting, list);
                         return default;
                     }
 
-                    // Default when no related entity exists.
-                    return LogicCenterInternal.GetEntity(entityId, relationSetting)?.Id ?? default;
+                    // Default when no related entity exists; also added to list for loops.
+                    var relatedId = LogicCenterInternal.GetEntity(entityId, relationSetting)?.Id ?? default;
+                    list?.Add(relatedId);
+                    return relatedId;
                 case Types.EntityId:
                     var idVarData = dataTable[idVarName];
                     var targetEntityId = idVarData.AsGuid();
