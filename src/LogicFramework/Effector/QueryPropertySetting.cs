@@ -48,9 +48,9 @@ namespace Utility.GameSystem.LogicFramework.Effector
                 context.Logger.AppendLine($"target: {targetSetting}");
                 context.Logger.AppendLine("property: " + propertyComponent.GetFullKey());
                 var paramSettings = propertyComponent.GetPropertySetting().ParamSettings;
-                // Logging indexes paramList by the property's parameter definitions, so they must
-                // match the configured parameters one to one.
-                for (int i = 0; i < paramSettings.Count; i++)
+                // Logging pairs the property's parameter definitions with the configured
+                // parameters, as far as both go.
+                for (int i = 0; i < paramSettings.Count && i < paramList.Count; i++)
                 {
                     var paramSetting = paramSettings[i];
                     var data = paramList[i];

@@ -50,11 +50,11 @@ namespace Utility.GameSystem.LogicFramework.ExpressionTree
                     context.Logger.AppendLine($"Target: {setting.targetSetting}");
                     context.Logger.AppendLine("Action: " + setting.actionKey);
 
-                    // Pairs each declared action parameter with dataList by index, so dataList
-                    // must have an entry for every declared parameter.
+                    // Pairs each declared action parameter with dataList by index, as far as both
+                    // go.
                     var paramSettings = LogicSettingCenter.GetAction(setting.actionKey).ParamSettings;
 
-                    for (int index = 0; index < paramSettings.Count; index++)
+                    for (int index = 0; index < paramSettings.Count && index < dataList.Count; index++)
                     {
                         var paramSetting = paramSettings[index];
                         var data = dataList[index];

@@ -63,8 +63,8 @@ namespace Utility.GameSystem.LogicFramework.Internal
                 }
                 else
                 {
-                    // The composite takes the m_tasks list itself, so the list must not change
-                    // after this point; AddTask enforces that.
+                    // The composite copies the tasks, so the list may be cleared on despawn; AddTask
+                    // still refuses a task once the result is taken.
                     m_resultTask = Tasks.Composite.Parallel(m_tasks);
                 }
 

@@ -70,6 +70,7 @@ namespace Utility.GameSystem.LogicFramework.Internal
                 return node;
             }
 
+            SimplePools.Despawn(node);
             return null;
         }
 
@@ -100,6 +101,10 @@ namespace Utility.GameSystem.LogicFramework.Internal
             if (CanAddEdge(edge))
             {
                 OnAddEdge(edge);
+            }
+            else
+            {
+                SimplePools.Despawn(edge);
             }
         }
 

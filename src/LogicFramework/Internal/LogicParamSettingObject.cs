@@ -101,9 +101,9 @@ namespace Utility.GameSystem.LogicFramework.Internal
         //     设置索引
         public void SetIndex(int index)
         {
-            // A parameter whose show name differs from its key is renamed after its index, for
-            // example index 2 gives "参数_2".
-            if(ShowName != Key)
+            // A parameter whose show name is still its key, not named by hand, is named after its
+            // index, for example index 2 gives "参数_2".
+            if(ShowName == Key)
             {
                 ShowName = string.Format("参数_{0}", index);
             }

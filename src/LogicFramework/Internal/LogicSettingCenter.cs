@@ -262,9 +262,11 @@ namespace Utility.GameSystem.LogicFramework.Internal
                         BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
                         null,
                         Type.EmptyTypes, null);
-                    // If no parameterless constructor exists, a null entry is added to the list.
+                    // Without a parameterless constructor the load fails and is rolled back, since
                     // OnEnumsLoaded is later called on every entry.
-                    definerArray.Add((BaseCustomDefiner) constructor?.Invoke(null));
+                    if (constructor == null)
+                        throw new LogicCenterException("Custom definer has no parameterless constructor: " + customDefiner.DefinerType);
+                    definerArray.Add((BaseCustomDefiner) constructor.Invoke(null));
                 }
 
                 return definerArray;
@@ -569,10 +571,10 @@ namespace Utility.GameSystem.LogicFramework.Internal
 
                 foreach (var category in CategorySettingObjects.Values) {
                     foreach (var relation in category.relationSettings) {
-                        // A null target is only logged here, but the in-degree lookup below then
-                        // uses null as a dictionary key and throws.
+                        // A null target fails the load here, so it is rolled back, before the
+                        // in-degree lookup below would use null as a dictionary key.
                         if (relation.targetCategory == null) {
-                            DebugLogInfo("relation target null: " + relation.Key);
+                            throw new LogicCenterException("relation target null: " + relation.Key);
                         }
                         switch (relation.type) {
                             case LogicRelationSetting.RelationTypes.Standard:
