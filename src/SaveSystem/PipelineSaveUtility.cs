@@ -133,6 +133,9 @@ namespace Utility.GameSystem.SaveSystem
         /// </summary>
         public static void SaveContexts()
         {
+            if (!initialized)
+                return;
+
             // Writes the save info before the data files on every full save.
             Manager.SetSaveInfo();
             foreach (var kv in saveDataDict)
