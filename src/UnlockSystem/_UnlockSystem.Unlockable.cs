@@ -150,7 +150,7 @@ namespace Utility.GameSystem.UnlockSystem
 
         /// <summary>
         /// Re-evaluates the rule in both directions, for example a ByData item locks again when its
-        /// value drops below the goal, and Manual is treated like AlwaysUnlock while locked.
+        /// value drops below the goal, and Manual is treated like AlwaysUnlock.
         /// </summary>
         public virtual void TryUpdateState()
         {
@@ -177,13 +177,13 @@ namespace Utility.GameSystem.UnlockSystem
             {
                 switch (Setting.UnlockType)
                 {
+                    case UnlockableSetting.UnlockTypes.Manual:
                     case UnlockableSetting.UnlockTypes.AlwaysUnlock:
                         break;
                     case UnlockableSetting.UnlockTypes.ByData:
                         if (!Setting.ComparisonSetting.Compare(CurrentValue))
                             ForceLock();
                         return;
-                    case UnlockableSetting.UnlockTypes.Manual:
                     case UnlockableSetting.UnlockTypes.AlwaysLock:
                         ForceLock();
                         return;

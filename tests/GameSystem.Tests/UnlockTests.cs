@@ -124,6 +124,11 @@ namespace GameSystem.Tests
             Assert.Equal(10, collection.GetUnlockable("Gate").CurrentValue.AsDouble());
             Assert.False(collection.IsUnlocked("Door"));
 
+            // A re-check leaves a manually unlocked Door unlocked.
+            collection.ForceUnlock("Door", false);
+            collection.GetUnlockable("Door").TryUpdateState();
+            Assert.True(collection.IsUnlocked("Door"));
+
             // Set up through the base Init, the callback reaches the base collection.
             var baseCollection = new TBaseUnlockCollection();
             var door = SimplePools.Spawn<Unlockable<TUnlockSetting>>();
