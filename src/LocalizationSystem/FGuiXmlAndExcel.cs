@@ -37,8 +37,9 @@ namespace Utility.GameSystem.LocalizationSystem
 
                         foreach (XmlNode subNode in element.ChildNodes)
                         {
-                            // Child node types other than Element and Comment still add an empty
-                            // row, so the row count always matches the child count written above.
+                            // Child node types other than Element and Comment (text, CDATA) add a
+                            // row holding only their type, which the reader skips, so the row count
+                            // always matches the child count written above.
                             List<string> dataList = new List<string> { };
                             switch (subNode.NodeType)
                             {
@@ -56,6 +57,9 @@ namespace Utility.GameSystem.LocalizationSystem
                                 case XmlNodeType.Comment:
                                     XmlComment subComment = (XmlComment)subNode;
                                     dataList.Add(subComment.NodeType.ToString(), subComment.Name, subComment.Value);
+                                    break;
+                                default:
+                                    dataList.Add(subNode.NodeType.ToString());
                                     break;
                             }
 

@@ -22,5 +22,18 @@ namespace GameSystem.Tests
             back.Excel2FGuiXml(Path.Combine(dir, "lang.xlsx"), Path.Combine(dir, "lang.xml"));
             Assert.Equal(xml.OuterXml, back.OuterXml);
         }
+
+        [Fact]
+        public void FGuiXml_TextUnderTheRootGoesToExcelAsASkippedRow()
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml("<resources>note<![CDATA[x]]><string name=\"a\">Start</string></resources>");
+            var dir = Directory.CreateTempSubdirectory().FullName;
+            xml.FGuiXml2Excel(Path.Combine(dir, "lang.xlsx"));
+
+            var back = new XmlDocument();
+            back.Excel2FGuiXml(Path.Combine(dir, "lang.xlsx"), Path.Combine(dir, "lang.xml"));
+            Assert.Equal("<resources><string name=\"a\">Start</string></resources>", back.OuterXml);
+        }
     }
 }
