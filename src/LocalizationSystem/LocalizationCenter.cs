@@ -33,6 +33,12 @@ namespace Utility.GameSystem.LocalizationSystem
             // Clears the cache so a forced reload reads the setting again from SettingCenter.
             _localizationSetting = null;
             _localizationSetting = SettingCenter.GetSetting<LocalizationSetting>();
+            // Packs, texts and the language chosen from an old setting go, so a forced reload
+            // builds and sets the packs again.
+            LanguagePacks.Clear();
+            loadedStringDictionary.Clear();
+            CurrentLanguage = null;
+            _currentPack = null;
             // The fallback must be built before a current language is chosen, since GetText reads
             // it without a null check.
             _fallbackPack = GetLanguagePack(LocalizationSetting.FallbackLanguagePack.Key);
@@ -77,7 +83,7 @@ namespace Utility.GameSystem.LocalizationSystem
         private static bool SetLanguagePack(string languagePackSettingKey)
         {
             // Does nothing when the language is unchanged, so listeners fire only on a real
-            // switch. A forced LoadSettings with the same language keeps the old pack object.
+            // switch. A forced LoadSettings clears the language first, so it sets the pack again.
             if (CurrentLanguage != languagePackSettingKey)
             {
                 CurrentLanguage = languagePackSettingKey;
