@@ -38,9 +38,9 @@ namespace Utility.GameSystem.AudioSystem
         /// <summary>
         /// Uses unscaled time so fades keep running while the game's time scale is zero.
         /// </summary>
-        void FixedUpdate()
+        void Update()
         {
-            updater.Update(Time.fixedUnscaledDeltaTime);
+            updater.Update(Time.unscaledDeltaTime);
             int stopCount = 0;
             foreach (var item in performDict.Values)
             {
@@ -155,7 +155,7 @@ namespace Utility.GameSystem.AudioSystem
 
         /// <summary>
         /// One playing track. State moves from Stopped to Playing, then Pausing/Paused or Exiting,
-        /// and back to Stopped; a Stopped perform is returned to the pool on the next FixedUpdate.
+        /// and back to Stopped; a Stopped perform is returned to the pool on the next Update.
         /// </summary>
         public class AudioPerform : PoolItem, IUpdatable
         {

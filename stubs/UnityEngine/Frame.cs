@@ -7,15 +7,18 @@ namespace UnityEngine
     {
         /// <summary>
         /// Sets Time, runs Start once, then Update, LateUpdate and FixedUpdate on the enabled
-        /// behaviours of every live GameObject.
+        /// behaviours of every live GameObject. As in Unity, FixedUpdate does not run while
+        /// Time.timeScale is 0.
         /// </summary>
         public static void Step(float deltaTime)
         {
-            Time.deltaTime = Time.fixedUnscaledDeltaTime = deltaTime;
-            Time.time += deltaTime;
+            Time.unscaledDeltaTime = deltaTime;
+            Time.deltaTime = deltaTime * Time.timeScale;
+            Time.time += Time.deltaTime;
 
             foreach (var message in new[] { "Start", "Update", "LateUpdate", "FixedUpdate" })
             {
+                if (message == "FixedUpdate" && Time.timeScale == 0) continue;
                 var behaviours = GameObject.m_live.ToArray().SelectMany(g => g.m_components.OfType<MonoBehaviour>().ToArray());
                 foreach (var behaviour in behaviours)
                 {

@@ -1,10 +1,11 @@
-// Stand-in for UnityEngine.Time (Unity engine host): set by Frame.Step.
+// Stand-in for UnityEngine.Time (Unity engine host): set by Frame.Step; the game sets timeScale.
 namespace UnityEngine
 {
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float fixedUnscaledDeltaTime { get; internal set; } = 0.02f;
+        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
+        public static float timeScale { get; set; } = 1;
     }
 }

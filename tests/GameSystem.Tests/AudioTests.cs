@@ -72,5 +72,25 @@ namespace GameSystem.Tests
             Assert.Equal((MusicStates.Stopped, 0f), (player.GetState(music), player.GetRemainingTime(music)));
             Assert.False(player.Play(music, 10));
         }
+
+        [Fact]
+        public void MusicAudioPlayer_FadesWhileTheTimeScaleIsZero()
+        {
+            using var scene = new TestScene();
+            var player = scene.Add(MusicAudioPlayer.CreatePlayer("Music", null));
+            var obj = ScriptableObject.CreateInstance<MusicSettingObject>();
+            obj.clip = Clip(10);
+            Time.timeScale = 0;
+            try
+            {
+                Assert.True(player.Play(obj.GetSetting(), 0, new TweenParam(0.5f)));
+                Frame.Step(0.25f);
+                Assert.Equal(0.5f, player.gameObject.GetComponents<AudioSource>()[1].volume);
+            }
+            finally
+            {
+                Time.timeScale = 1;
+            }
+        }
     }
 }
