@@ -364,6 +364,8 @@ namespace Utility.GameSystem.AudioSystem
                 switch (State)
                 {
                     case MusicStates.Playing:
+                    // Stopping during a pause fade-out replaces that fade, as while playing.
+                    case MusicStates.Pausing:
                         {
                             State = MusicStates.Exiting;
                             SetVolume(0, tween);
@@ -384,7 +386,6 @@ namespace Utility.GameSystem.AudioSystem
                             }
                             return true;
                         }
-                    // Pausing is not handled here, so Stop during a pause fade returns false.
                     case MusicStates.Paused:
                         {
                             State = MusicStates.Stopped;
