@@ -25,7 +25,7 @@ namespace Utility.GameSystem.Miscellaneous
 
         private void Update()
         {
-            target = Camera.transform;
+            target = Camera?.transform;
         }
     }
 }

@@ -74,6 +74,19 @@ namespace GameSystem.Tests
         }
 
         [Fact]
+        public void LookAtCameraComponents_WithNoMainCameraKeepNoTarget()
+        {
+            using var scene = new TestScene();
+            var atCamera = scene.Add("AtCamera").AddComponent<Transform_LookAtCamera>();
+            var aroundCamera = scene.Add("AroundCamera").AddComponent<Transform_LookAtCameraAroundAxis>();
+
+            Frame.Step(0.1f);
+
+            Assert.Null(atCamera.target);
+            Assert.Null(aroundCamera.target);
+        }
+
+        [Fact]
         public void ParticleMainByScale_SetsMultipliersFromTheTargetsScale()
         {
             using var scene = new TestScene();
