@@ -24,10 +24,10 @@ namespace Utility.GameSystem.PerformerSystem
         protected virtual Vector3 GetBezierP1()
         {
             // tan α = height / horizontal length
-            float height = startAngle > 0 ? startHeight : -startHeight;
+            float height = startAngle >= 0 ? startHeight : -startHeight;
             // Horizontal reach follows from tan(angle) = height / reach, so 45° with height 2
             // gives a reach of 2. A negative angle flips the height, which keeps the reach
-            // positive.
+            // positive; at 0° the reach is endless, and the cap below makes it the full distance.
             float horizontalDis = height / Mathf.Tan(Mathf.Deg2Rad * startAngle);
             Vector3 v = TargetPosition - StartPosition;
             // This up is perpendicular to the start-to-target line and lies in its vertical plane.
@@ -46,7 +46,7 @@ namespace Utility.GameSystem.PerformerSystem
         protected virtual Vector3 GetBezierP2()
         {
             // tan α = height / horizontal length
-            float height = endAngle > 0 ? endHeight : -endHeight;
+            float height = endAngle >= 0 ? endHeight : -endHeight;
             float horizontalDis = height / Mathf.Tan(Mathf.Deg2Rad * endAngle);
             Vector3 v = StartPosition - TargetPosition;
             Vector3 up = Vector3.Cross(Vector3.Cross(v, Vector3.up), v).normalized;

@@ -16,7 +16,7 @@ namespace Utility.GameSystem.PerformerSystem
         protected virtual Vector3 GetBezierP1()
         {
             // tan α = height / horizontal length
-            float height = startAngle > 0 ? startHeight : -startHeight;
+            float height = startAngle >= 0 ? startHeight : -startHeight;
             // Same rule as the Bezier control points: tan(angle) = height / reach, with the reach
             // capped at the full distance while keeping the angle.
             float horizontalDis = height / Mathf.Tan(Mathf.Deg2Rad * startAngle);

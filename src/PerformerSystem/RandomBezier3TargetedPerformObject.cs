@@ -28,7 +28,7 @@ namespace Utility.GameSystem.PerformerSystem
         protected override Vector3 GetBezierP1()
         {
             // tan α = height / horizontal length
-            float height = startAngleV > 0 ? startHeight : -startHeight;             // 竖直偏离y坐标
+            float height = startAngleV >= 0 ? startHeight : -startHeight;             // 竖直偏离y坐标
             float horizontalDis = height / Mathf.Tan(Mathf.Deg2Rad * startAngleV);         // 到达目标的距离
             // The sideways offset is reach times tan(horizontal angle), e.g. reach 2 at 30° gives
             // about 1.15 along h.
@@ -53,7 +53,7 @@ namespace Utility.GameSystem.PerformerSystem
         protected override Vector3 GetBezierP2()
         {
             // tan α = height / horizontal length
-            float height = endAngleV > 0 ? endHeight : -endHeight;
+            float height = endAngleV >= 0 ? endHeight : -endHeight;
             float horizontalDis = height / Mathf.Tan(Mathf.Deg2Rad * endAngleV);
             float horizontalDis2 = horizontalDis * Mathf.Tan(Mathf.Deg2Rad * endAngleH);
             // The end control point is measured from the target back toward the start, mirroring

@@ -24,7 +24,7 @@ namespace Utility.GameSystem.PerformerSystem
         /// </summary>
         protected override Vector3 GetBezierP1()
         {
-            float height = startAngleV > 0 ? startHeight : -startHeight;                 // 竖直偏离y坐标
+            float height = startAngleV >= 0 ? startHeight : -startHeight;                 // 竖直偏离y坐标
             float horizontalDis = height / Mathf.Tan(Mathf.Deg2Rad * startAngleV);     // 到达目标的距离
             float horizontalDis2 = horizontalDis * Mathf.Tan(Mathf.Deg2Rad * startAngleH);  // 水平面侧偏离y坐标
             Vector3 v = TargetPosition - StartPosition;         // 起点到终点的v

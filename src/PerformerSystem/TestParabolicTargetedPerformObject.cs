@@ -32,8 +32,8 @@ namespace Utility.GameSystem.PerformerSystem
       var parabolicHeight = Mathf.Abs(ParabolicHeight);
       var parabolicDifference = Mathf.Abs(parabolicHeight - (endYPos - startYPos));
       // Square root of height over |height - rise|. Example: height 5 and rise 1 give sqrt(5/4) ≈
-      // 1.118. Equal height and rise give a zero divisor.
-      var parabolicRatio = Mathf.Sqrt(parabolicHeight / parabolicDifference);
+      // 1.118. Equal height and rise give a zero divisor, and then the ratio of a level target, 1.
+      var parabolicRatio = parabolicDifference > 0 ? Mathf.Sqrt(parabolicHeight / parabolicDifference) : 1;
 
       // Bends TimeRatio by parabolicRatio. With ratio 1 the result equals TimeRatio; with
       // TimeRatio 0.5 and ratio 1.118 it gives about 0.9.
@@ -46,7 +46,7 @@ namespace Utility.GameSystem.PerformerSystem
       var endYPos = TargetPosition.y;
       var parabolicHeight = Mathf.Abs(ParabolicHeight);
       var parabolicDifference = Mathf.Abs(parabolicHeight - (endYPos - startYPos));
-      var parabolicRatio = Mathf.Sqrt(parabolicHeight / parabolicDifference);
+      var parabolicRatio = parabolicDifference > 0 ? Mathf.Sqrt(parabolicHeight / parabolicDifference) : 1;
 
       CurrentDistanceRatio = DistanceRatio * parabolicRatio / ((1 - DistanceRatio) * (1 - parabolicRatio) + DistanceRatio * parabolicRatio);
     }
@@ -57,8 +57,9 @@ namespace Utility.GameSystem.PerformerSystem
       float d2 = Vector3.Distance(TargetPosition.SetY(0), CurrentPosition.SetY(0));
 
       // Horizontal progress only, measured as start distance over start plus remaining distance.
-      // At the start d1 and d2 are both zero when start and target coincide.
-      NormalizedTime = Mathf.Clamp(Mathf.Abs(d1 / (d1 + d2)), 0, 1);
+      // With the target straight above or below the start there is no span, so it counts as
+      // covered.
+      NormalizedTime = d1 + d2 > 0 ? Mathf.Clamp(Mathf.Abs(d1 / (d1 + d2)), 0, 1) : 1;
     }
 
     protected Vector3 UpdateBezierP1()
@@ -89,8 +90,8 @@ namespace Utility.GameSystem.PerformerSystem
       var s1 = Vector3.Distance(dp, sp);
       var e1 = Vector3.Distance(tp, dp);
 
-      var r = Mathf.Clamp(Mathf.Abs(s / (s + e)), 0, 1);
-      var r1 = Mathf.Clamp(Mathf.Abs(s1 / (s1 + e1)), 0, 1);
+      var r = s + e > 0 ? Mathf.Clamp(Mathf.Abs(s / (s + e)), 0, 1) : 1;
+      var r1 = s1 + e1 > 0 ? Mathf.Clamp(Mathf.Abs(s1 / (s1 + e1)), 0, 1) : 1;
 
       return Mathf.Abs(r1 - r);
     }
@@ -104,8 +105,9 @@ namespace Utility.GameSystem.PerformerSystem
       var newDistance = distance;
 
       // Piecewise-linear map: time 0..scale covers distance 0..distRatio, and scale..1 covers the
-      // rest. Example: scale 0.5, distRatio 0.3, time 0.25 gives 0.15.
-      if (time <= scale)
+      // rest. Example: scale 0.5, distRatio 0.3, time 0.25 gives 0.15. With scale 0 the first part
+      // is empty, and time maps onto the rest.
+      if (scale > 0 && time <= scale)
       {
         newDistance = distRatio * (time / scale);
       }
@@ -126,7 +128,7 @@ namespace Utility.GameSystem.PerformerSystem
       var scale = NumberEX.Clamp(TimeRatio, 0, 1, ClampTypes.Outer);
       var distRatio = NumberEX.Clamp(DistanceRatio, 0, 1, ClampTypes.Outer);
 
-      if (time <= scale)
+      if (scale > 0 && time <= scale)
       {
         NormalizedDistance = distRatio * (time / scale);
       }

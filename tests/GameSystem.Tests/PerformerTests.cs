@@ -192,17 +192,27 @@ namespace GameSystem.Tests
             Frame.Step(0.02f);
             TestScene.Near(target.position, follower.transform.position);
 
-            var flights = new TargetedPerformObject[]
-            {
-                Effect<LinearTargetedPerformObject>(scene), Effect<LinearScaleTargetedPerformObject>(scene),
-                Effect<Bezier3TargetedPerformObject>(scene), Effect<RandomBezier3TargetedPerformObject>(scene),
-                Effect<ParabolicTargetedPerformObject>(scene), Effect<RandomParabolicTargetedPerformObject>(scene),
-                Effect<TestParabolicTargetedPerformObject>(scene),
-            };
+            // Flat launches, and the test arc to a target as high as its arc, straight above, or
+            // bending at once.
+            var flat = Effect<Bezier3TargetedPerformObject>(scene);
+            (flat.startAngle, flat.endAngle) = (0, 0);
+            var flatArc = Effect<ParabolicTargetedPerformObject>(scene);
+            flatArc.startAngle = 0;
+            var (arc, bent) = (Effect<TestParabolicTargetedPerformObject>(scene), Effect<TestParabolicTargetedPerformObject>(scene));
             // Its steps are not cut at the target, so the hit distance must span one.
-            flights[6].MinDistance = 0.5f;
-            foreach (var prefab in flights)
+            (arc.MinDistance, bent.MinDistance, bent.TimeRatio) = (0.5f, 0.5f, 0);
+            var level = target.position;
+            var flights = new (TargetedPerformObject, Vector3)[]
             {
+                (Effect<LinearTargetedPerformObject>(scene), level), (Effect<LinearScaleTargetedPerformObject>(scene), level),
+                (Effect<Bezier3TargetedPerformObject>(scene), level), (Effect<RandomBezier3TargetedPerformObject>(scene), level),
+                (Effect<ParabolicTargetedPerformObject>(scene), level), (Effect<RandomParabolicTargetedPerformObject>(scene), level),
+                (arc, level), (flat, level), (flatArc, level),
+                (arc, new Vector3(3, 5, 10)), (arc, new Vector3(0, 3, 0)), (bent, level),
+            };
+            foreach (var (prefab, at) in flights)
+            {
+                target.position = at;
                 hero.Setting.GetPerform("Shoot").SettingObject.vfxSettings[0].prefab = prefab;
                 hero.InvokeEvent("Fire");
                 var flight = (TargetedPerformObject)hero.spawned.Last();
