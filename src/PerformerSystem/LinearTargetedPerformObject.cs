@@ -30,15 +30,24 @@ namespace Utility.GameSystem.PerformerSystem
             else if (!FollowTarget && !UseAbsoluteDistance)
             {
                 // With no target to follow, the object keeps moving along the line from its start
-                // to its current position, aiming one step ahead.
+                // to its current position, aiming one step ahead; its first step heads for the
+                // target.
                 Vector3 direction = (CurrentPosition - StartPosition).normalized;
+                if (direction.magnitude == 0)
+                {
+                    direction = (TargetPosition - StartPosition).normalized;
+                }
                 targetPosition = CurrentPosition + direction * StartSpeed * deltaTime;
             }
             else if (!FollowTarget && UseAbsoluteDistance)
             {
                 Vector3 direction = (CurrentPosition - StartPosition).normalized;
+                if (direction.magnitude == 0)
+                {
+                    direction = (TargetPosition - StartPosition).normalized;
+                }
                 // In absolute-distance mode the end point lies AbsoluteDistance from the start
-                // along the chosen direction.
+                // along the chosen direction, at first the one to the target.
                 targetPosition = StartPosition + direction * AbsoluteDistance;
             }
             else

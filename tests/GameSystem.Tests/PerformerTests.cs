@@ -235,6 +235,28 @@ namespace GameSystem.Tests
         }
 
         [Fact]
+        public void LinearFlights_ThatDoNotFollow_SetOffForTheTarget_AndStopAtAnAbsoluteDistance()
+        {
+            using var scene = new TestScene();
+            var hero = SpawnHero(scene);
+            hero.EnterState("Shoot", -1).TargetList.Add(new PosRef(scene.Add("Target", new Vector3(0, 0, 10)).transform));
+            var prefab = Effect<LinearTargetedPerformObject>(scene);
+            prefab.FollowTarget = false;
+            hero.Setting.GetPerform("Shoot").SettingObject.vfxSettings[0].prefab = prefab;
+            hero.InvokeEvent("Fire");
+            hero.InvokeEvent("Fire");
+            var (free, bound) = ((TargetedPerformObject)hero.spawned[0], (TargetedPerformObject)hero.spawned[1]);
+            bound.SetAbsoluteDistance(1);
+            var boundHitAt = Vector3.zero;
+            bound.ActionOnHitTarget = _ => boundHitAt = bound.transform.position;
+
+            // 20 units a second, in steps of 0.02 s.
+            Frame.Step(0.02f, 3);
+            TestScene.Near(new Vector3(0, 0, 1.2f), free.transform.position);
+            TestScene.Near(new Vector3(0, 0, 1), boundHitAt);
+        }
+
+        [Fact]
         public void SpawnedEffects_GroupTheTargets_PreferAsNamed_AndStillSpawnWithNoTarget()
         {
             using var scene = new TestScene();
