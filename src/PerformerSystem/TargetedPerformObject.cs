@@ -191,6 +191,8 @@ namespace Utility.GameSystem.PerformerSystem
       // hit same others
       if (UseSameTarget)
       {
+        // This object is cleared too, so a partner's call back to it is skipped.
+        ActionOnHitTarget = null;
         foreach (var obj in SameTargetedPerformObjects)
         {
           // Clearing ActionOnHitTarget before the call stops the chain from recursing back and

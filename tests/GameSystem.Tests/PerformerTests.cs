@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Utility;
 using Utility.GameSystem.PerformerSystem;
+using Utility.PoolSystem;
 using Xunit;
 using Relations = Utility.GameSystem.PerformerSystem.PerformVFXSetting.TargetRelationTypes;
 using Prefers = Utility.GameSystem.PerformerSystem.PerformVFXSetting.TargetPreferTypes;
@@ -60,6 +61,20 @@ namespace GameSystem.Tests
             public readonly List<string> heard = new List<string>();
             protected override void OnPerformerTimePoint(Perform perform, string timePoint) => heard.Add(timePoint);
             protected override void OnPerformerEvent(string eventKey) => heard.Add(eventKey);
+        }
+
+        /// <summary>
+        /// A hit effect that counts its spawns.
+        /// </summary>
+        public class Spark : FollowPerformObject
+        {
+            public static int spawns;
+
+            protected override void OnSpawn(PoolEventContext context)
+            {
+                base.OnSpawn(context);
+                spawns++;
+            }
         }
 
         // The asset is loaded from JSON; the prefabs it names are built here, inactive as assets are.
@@ -254,6 +269,26 @@ namespace GameSystem.Tests
             Frame.Step(0.02f, 3);
             TestScene.Near(new Vector3(0, 0, 1.2f), free.transform.position);
             TestScene.Near(new Vector3(0, 0, 1), boundHitAt);
+        }
+
+        [Fact]
+        public void FlightsOnOneTarget_HitTogether_AndEachSpawnsItsHitEffectsOnce()
+        {
+            using var scene = new TestScene();
+            var hero = SpawnHero(scene);
+            var vfx = hero.Setting.GetPerform("Shoot").SettingObject.vfxSettings[0];
+            var prefab = Effect<LinearTargetedPerformObject>(scene);
+            prefab.HitPerformGameObjects.Add(Effect<Spark>(scene).gameObject);
+            (vfx.prefab, vfx.targetRelationType, vfx.oneTargetVfxCount) = (prefab, Relations.ManyToOne, 2);
+            hero.EnterState("Shoot", -1).TargetList.Add(new PosRef(scene.Add("Target", new Vector3(0, 0, 10)).transform));
+            hero.InvokeEvent("Fire");
+            var hits = 0;
+            foreach (TargetedPerformObject flight in hero.spawned) flight.ActionOnHitTarget = _ => hits++;
+            Spark.spawns = 0;
+
+            Frame.Step(0.1f, 6);
+            // The pair runs one hit action, and each flight leaves one hit effect.
+            Assert.Equal((1, 2), (hits, Spark.spawns));
         }
 
         [Fact]
