@@ -226,8 +226,8 @@ namespace Utility.GameSystem.PerformerSystem
             up = up.magnitude > 0 ? up : Vector3.up;
             Vector3 right = Vector3.Cross(Vector3.up, up).normalized;
             right = right.magnitude > 0 ? right : Vector3.right;
-            // Forward is built from world up and right rather than from the given normal.
-            Vector3 forward = Vector3.Cross(Vector3.up, right).normalized;
+            // Forward is built from the normal and right, so the ring lies across the normal.
+            Vector3 forward = Vector3.Cross(up, right).normalized;
             forward = forward.magnitude > 0 ? forward : Vector3.forward;
             return right * coord.x + forward * coord.y;
         }

@@ -292,6 +292,20 @@ namespace GameSystem.Tests
         }
 
         [Fact]
+        public void CircularSpawnOffsets_LieAcrossTheirNormal()
+        {
+            using var scene = new TestScene();
+            var hero = SpawnHero(scene);
+            var vfx = hero.Setting.GetPerform("Shoot").SettingObject.vfxSettings[0];
+            (vfx.prefab, vfx.enableSpawnOffset, vfx.spawnOffsetType) = (Effect<Listener>(scene), true, OffsetTypes.Circular);
+            // The normal is the x axis, so the ring stands upright and keeps x at 0.
+            (vfx.spawnOffset, vfx.offsetRange) = (new Vector3(1, 0, 0), 2);
+            hero.EnterState("Shoot", -1);
+            for (var i = 0; i < 10; i++) hero.InvokeEvent("Fire");
+            Assert.All(hero.spawned, e => Assert.True(Math.Abs(e.transform.position.x) < 1e-3f, $"{e.transform.position}"));
+        }
+
+        [Fact]
         public void SpawnedEffects_GroupTheTargets_PreferAsNamed_AndStillSpawnWithNoTarget()
         {
             using var scene = new TestScene();
