@@ -226,7 +226,8 @@ namespace Utility.GameSystem.PerformerSystem
         }
 
         /// <summary>
-        /// An index of -1 sums every clip; any other index is clamped into range.
+        /// An index of -1 sums every clip; any other index is clamped into range. An entry with no
+        /// clip counts 0, as in GetLength.
         /// </summary>
         public float GetAnimationLength(int index = -1)
         {
@@ -235,14 +236,18 @@ namespace Utility.GameSystem.PerformerSystem
                 var len = 0f;
                 foreach (var a in SettingObject.animSettings)
                 {
-                    len += a.anim.length;
+                    if (a?.anim != null)
+                    {
+                        len += a.anim.length;
+                    }
                 }
                 return len;
             }
             else
             {
                 index = index.Clamp(0, SettingObject.animSettings.Count - 1);
-                return SettingObject.animSettings[index].anim.length;
+                var anim = SettingObject.animSettings[index]?.anim;
+                return anim != null ? anim.length : 0;
             }
         }
     }

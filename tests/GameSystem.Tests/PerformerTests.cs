@@ -342,8 +342,10 @@ namespace GameSystem.Tests
                 Assert.Single(hero.spawned);
             }
 
-            // An index past the last clip reads the last clip.
+            // An index past the last clip reads the last clip; an entry with no clip adds nothing.
             Assert.Equal(1, hero.GetActionLength("Atk", 5));
+            hero.Setting.GetPerform("Atk").SettingObject.animSettings.Add(new PerformAnimSettingObject());
+            Assert.Equal((1f, 0f), (hero.GetActionLength("Atk"), hero.GetActionLength("Atk", 5)));
         }
     }
 }
