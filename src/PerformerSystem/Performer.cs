@@ -152,9 +152,10 @@ namespace Utility.GameSystem.PerformerSystem
                     renderer.sharedMaterials = materials;
                 }
             }
-            // Clearing here means a pending timed ReReplaceMaterial task that fires later finds no
-            // entry for its anchor and leaves the renderer alone.
+            // The swap records and the pending tasks, timed material restores among them, are
+            // dropped together, so no old task restores a swap made after the instance is reused.
             m_originalMaterials.Clear();
+            TaskUpdater.Clear();
             
             base.OnDespawn(context);
             
