@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Utility;
 using Utility.GameSystem.PerformerSystem;
+using Utility.PoolSystem;
 using Xunit;
 using Relations = Utility.GameSystem.PerformerSystem.PerformVFXSetting.TargetRelationTypes;
 using Prefers = Utility.GameSystem.PerformerSystem.PerformVFXSetting.TargetPreferTypes;
@@ -60,6 +61,20 @@ namespace GameSystem.Tests
             public readonly List<string> heard = new List<string>();
             protected override void OnPerformerTimePoint(Perform perform, string timePoint) => heard.Add(timePoint);
             protected override void OnPerformerEvent(string eventKey) => heard.Add(eventKey);
+        }
+
+        /// <summary>
+        /// A hit effect that counts its spawns.
+        /// </summary>
+        public class Spark : FollowPerformObject
+        {
+            public static int spawns;
+
+            protected override void OnSpawn(PoolEventContext context)
+            {
+                base.OnSpawn(context);
+                spawns++;
+            }
         }
 
         // The asset is loaded from JSON; the prefabs it names are built here, inactive as assets are.
@@ -192,17 +207,27 @@ namespace GameSystem.Tests
             Frame.Step(0.02f);
             TestScene.Near(target.position, follower.transform.position);
 
-            var flights = new TargetedPerformObject[]
-            {
-                Effect<LinearTargetedPerformObject>(scene), Effect<LinearScaleTargetedPerformObject>(scene),
-                Effect<Bezier3TargetedPerformObject>(scene), Effect<RandomBezier3TargetedPerformObject>(scene),
-                Effect<ParabolicTargetedPerformObject>(scene), Effect<RandomParabolicTargetedPerformObject>(scene),
-                Effect<TestParabolicTargetedPerformObject>(scene),
-            };
+            // Flat launches, and the test arc to a target as high as its arc, straight above, or
+            // bending at once.
+            var flat = Effect<Bezier3TargetedPerformObject>(scene);
+            (flat.startAngle, flat.endAngle) = (0, 0);
+            var flatArc = Effect<ParabolicTargetedPerformObject>(scene);
+            flatArc.startAngle = 0;
+            var (arc, bent) = (Effect<TestParabolicTargetedPerformObject>(scene), Effect<TestParabolicTargetedPerformObject>(scene));
             // Its steps are not cut at the target, so the hit distance must span one.
-            flights[6].MinDistance = 0.5f;
-            foreach (var prefab in flights)
+            (arc.MinDistance, bent.MinDistance, bent.TimeRatio) = (0.5f, 0.5f, 0);
+            var level = target.position;
+            var flights = new (TargetedPerformObject, Vector3)[]
             {
+                (Effect<LinearTargetedPerformObject>(scene), level), (Effect<LinearScaleTargetedPerformObject>(scene), level),
+                (Effect<Bezier3TargetedPerformObject>(scene), level), (Effect<RandomBezier3TargetedPerformObject>(scene), level),
+                (Effect<ParabolicTargetedPerformObject>(scene), level), (Effect<RandomParabolicTargetedPerformObject>(scene), level),
+                (arc, level), (flat, level), (flatArc, level),
+                (arc, new Vector3(3, 5, 10)), (arc, new Vector3(0, 3, 0)), (bent, level),
+            };
+            foreach (var (prefab, at) in flights)
+            {
+                target.position = at;
                 hero.Setting.GetPerform("Shoot").SettingObject.vfxSettings[0].prefab = prefab;
                 hero.InvokeEvent("Fire");
                 var flight = (TargetedPerformObject)hero.spawned.Last();
@@ -222,6 +247,62 @@ namespace GameSystem.Tests
             hero.InvokeEvent("Fire");
             Frame.Step(0.01f);
             Assert.False(hero.spawned.Last().gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void LinearFlights_ThatDoNotFollow_SetOffForTheTarget_AndStopAtAnAbsoluteDistance()
+        {
+            using var scene = new TestScene();
+            var hero = SpawnHero(scene);
+            hero.EnterState("Shoot", -1).TargetList.Add(new PosRef(scene.Add("Target", new Vector3(0, 0, 10)).transform));
+            var prefab = Effect<LinearTargetedPerformObject>(scene);
+            prefab.FollowTarget = false;
+            hero.Setting.GetPerform("Shoot").SettingObject.vfxSettings[0].prefab = prefab;
+            hero.InvokeEvent("Fire");
+            hero.InvokeEvent("Fire");
+            var (free, bound) = ((TargetedPerformObject)hero.spawned[0], (TargetedPerformObject)hero.spawned[1]);
+            bound.SetAbsoluteDistance(1);
+            var boundHitAt = Vector3.zero;
+            bound.ActionOnHitTarget = _ => boundHitAt = bound.transform.position;
+
+            // 20 units a second, in steps of 0.02 s.
+            Frame.Step(0.02f, 3);
+            TestScene.Near(new Vector3(0, 0, 1.2f), free.transform.position);
+            TestScene.Near(new Vector3(0, 0, 1), boundHitAt);
+        }
+
+        [Fact]
+        public void FlightsOnOneTarget_HitTogether_AndEachSpawnsItsHitEffectsOnce()
+        {
+            using var scene = new TestScene();
+            var hero = SpawnHero(scene);
+            var vfx = hero.Setting.GetPerform("Shoot").SettingObject.vfxSettings[0];
+            var prefab = Effect<LinearTargetedPerformObject>(scene);
+            prefab.HitPerformGameObjects.Add(Effect<Spark>(scene).gameObject);
+            (vfx.prefab, vfx.targetRelationType, vfx.oneTargetVfxCount) = (prefab, Relations.ManyToOne, 2);
+            hero.EnterState("Shoot", -1).TargetList.Add(new PosRef(scene.Add("Target", new Vector3(0, 0, 10)).transform));
+            hero.InvokeEvent("Fire");
+            var hits = 0;
+            foreach (TargetedPerformObject flight in hero.spawned) flight.ActionOnHitTarget = _ => hits++;
+            Spark.spawns = 0;
+
+            Frame.Step(0.1f, 6);
+            // The pair runs one hit action, and each flight leaves one hit effect.
+            Assert.Equal((1, 2), (hits, Spark.spawns));
+        }
+
+        [Fact]
+        public void CircularSpawnOffsets_LieAcrossTheirNormal()
+        {
+            using var scene = new TestScene();
+            var hero = SpawnHero(scene);
+            var vfx = hero.Setting.GetPerform("Shoot").SettingObject.vfxSettings[0];
+            (vfx.prefab, vfx.enableSpawnOffset, vfx.spawnOffsetType) = (Effect<Listener>(scene), true, OffsetTypes.Circular);
+            // The normal is the x axis, so the ring stands upright and keeps x at 0.
+            (vfx.spawnOffset, vfx.offsetRange) = (new Vector3(1, 0, 0), 2);
+            hero.EnterState("Shoot", -1);
+            for (var i = 0; i < 10; i++) hero.InvokeEvent("Fire");
+            Assert.All(hero.spawned, e => Assert.True(Math.Abs(e.transform.position.x) < 1e-3f, $"{e.transform.position}"));
         }
 
         [Fact]
@@ -261,8 +342,10 @@ namespace GameSystem.Tests
                 Assert.Single(hero.spawned);
             }
 
-            // An index past the last clip reads the last clip.
+            // An index past the last clip reads the last clip; an entry with no clip adds nothing.
             Assert.Equal(1, hero.GetActionLength("Atk", 5));
+            hero.Setting.GetPerform("Atk").SettingObject.animSettings.Add(new PerformAnimSettingObject());
+            Assert.Equal((1f, 0f), (hero.GetActionLength("Atk"), hero.GetActionLength("Atk", 5)));
         }
     }
 }
